@@ -1,0 +1,11 @@
+using System;
+
+namespace GameReaderCommon
+{
+	/// <summary>
+	/// Hides property or method from simhub exposed list
+	/// </summary>
+	public class DoNotExposeAttribute : Attribute
+	{
+	}
+}

@@ -1,0 +1,11 @@
+namespace GameReaderCommon
+{
+    /// <summary>
+    /// Liters is the first member and the default.
+    /// </summary>
+    public enum LocalFuelUnit
+    {
+        Liters,
+        Gallons,
+    }
+}

@@ -1,0 +1,12 @@
+namespace GameReaderCommon
+{
+    /// <summary>
+    /// Psi is the first member and the default.
+    /// </summary>
+    public enum LocalPressureUnit
+    {
+        Psi,
+        Kpa,
+        Bar
+    }
+}

@@ -1,0 +1,11 @@
+namespace GameReaderCommon
+{
+    /// <summary>
+    /// Kmh is the first member and the default.
+    /// </summary>
+    public enum LocalSpeedUnit
+    {
+        Kmh,
+        Mph,
+    }
+}

@@ -1,0 +1,12 @@
+namespace GameReaderCommon
+{
+    /// <summary>
+    /// Celcius is the first member and the default.
+    /// </summary>
+    public enum LocalTemperatureUnit
+    {
+        Celcius,
+        Fahrenheit,
+        Kelvin
+    }
+}

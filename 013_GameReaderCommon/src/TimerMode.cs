@@ -1,0 +1,11 @@
+namespace GameReaderCommon
+{
+    /// <summary>
+    /// OneShot is the first member and the default.
+    /// </summary>
+    public enum TimerMode
+    {
+        OneShot,
+        Periodic
+    }
+}

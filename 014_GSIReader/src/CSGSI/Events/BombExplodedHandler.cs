@@ -1,0 +1,7 @@
+namespace CSGSI.Events
+{
+    /// <summary>
+    /// Takes no arguments, unlike the other bomb handlers here.
+    /// </summary>
+    public delegate void BombExplodedHandler();
+}

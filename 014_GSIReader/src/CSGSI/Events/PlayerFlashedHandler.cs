@@ -1,0 +1,7 @@
+namespace CSGSI.Events
+{
+    /// <summary>
+    /// Handler that gets the flash details in its event args.
+    /// </summary>
+    public delegate void PlayerFlashedHandler(PlayerFlashedEventArgs e);
+}

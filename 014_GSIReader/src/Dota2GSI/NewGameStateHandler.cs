@@ -1,0 +1,7 @@
+namespace Dota2GSI
+{
+    /// <summary>
+    /// Handler signature, called once per received Dota 2 state.
+    /// </summary>
+    public delegate void NewGameStateHandler(GameState gamestate);
+}

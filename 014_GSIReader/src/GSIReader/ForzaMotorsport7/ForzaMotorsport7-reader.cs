@@ -1,0 +1,343 @@
+using GameReaderCommon;
+using GSIReader.UDP;
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Windows;
+using WoteverCommon;
+using WoteverCommon.Loopback;
+
+namespace GSIReader.ForzaMotorsport7 {
+    public class FM7Manager : ForzaManager<FM7Packet> {
+        public FM7Manager() : base("Forza Motorsport 7", "FM7") {
+
+        }
+    }
+    public class FH4Manager : ForzaManager<FH4Packet> {
+        public FH4Manager() : base("Forza Horizon 4", "FH4") {
+
+        }
+    }
+    /// <summary>
+    /// Shared by every Forza title whose packet exposes the common and dash sections; T must be a
+    /// struct laid out to match the game's UDP packet byte for byte.
+    /// </summary>
+    public abstract class ForzaManager<T> : SimpleGameManagerBase<T, Forzareader<T>>, IUDPGame where T : IForzaPacket, new() {
+        protected override int GD_MaxGears() {
+            return 0;
+        }
+
+        protected override double GD_Handbrake() {
+            // Raw pedal bytes range from 0 to 255 and become percentages, for example 255 gives
+            // 100 and 128 about 50.2.
+            return (100/255.0)*NewData.Raw.GetDash().HandBrake;
+        }
+        [NotAvailable]
+        public override int GD_TurnIndicatorLeft() {
+            return 0;
+        }
+
+        [NotAvailable]
+        public override int GD_TurnIndicatorRight() {
+            return 0;
+        }
+
+        public IDisposable GetNewReader(int port) {
+            return new Forzareader<T>(port);
+        }
+        protected override Feedback.FeedbackCapabilities GD_GetFeedbackCapabilities() {
+            Feedback.FeedbackCapabilities @return = new Feedback.FeedbackCapabilities();
+            @return.Brake = true;
+            @return.Gear = true;
+            @return.GearGrinding = false;
+            @return.RPM = true;
+            @return.WheelsRumble = true;
+            @return.Speed = true;
+            @return.SuspensionVelocity = true;
+            @return.WheelsSlip = true;
+            @return.WheelsRPS = true;
+            @return.WheelsSpeed = false;
+            @return.YawPitchRoll = true;
+            return @return;
+
+        }
+        protected override Feedback.FeedbackData GD_FeedbackData()
+        {
+            // Feedback is only filled above 1 km/h with a previous sample, because each velocity
+            // needs two packets.
+            bool e = data.GameRunning && data.NewData.SpeedKmh > 1 && data.GameOldData != null;
+            Feedback.FeedbackData @return = new Feedback.FeedbackData() { DefaultMaxSpeed = 150 };
+
+            if (e) {
+                // Change in normalized suspension travel per second, scaled by 1000; equal packet
+                // times divide by zero.
+                @return.SuspensionVelocity[0] = (data.GameNewData.Raw.GetCommon().NormalizedSuspensionTravelFrontLeft - data.GameOldData.Raw.GetCommon().NormalizedSuspensionTravelFrontLeft) / (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds * 1000;
+                @return.SuspensionVelocity[1] = (data.GameNewData.Raw.GetCommon().NormalizedSuspensionTravelFrontRight - data.GameOldData.Raw.GetCommon().NormalizedSuspensionTravelFrontRight) / (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds * 1000;
+                @return.SuspensionVelocity[2] = (data.GameNewData.Raw.GetCommon().NormalizedSuspensionTravelRearLeft - data.GameOldData.Raw.GetCommon().NormalizedSuspensionTravelRearLeft) / (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds * 1000;
+                @return.SuspensionVelocity[3] = (data.GameNewData.Raw.GetCommon().NormalizedSuspensionTravelRearRight - data.GameOldData.Raw.GetCommon().NormalizedSuspensionTravelRearRight) / (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds * 1000;
+
+                @return.WheelSlip[0] = data.GameNewData.Raw.GetCommon().TireCombinedSlipFrontLeft;
+                @return.WheelSlip[1] = data.GameNewData.Raw.GetCommon().TireCombinedSlipFrontRight;
+                @return.WheelSlip[2] = data.GameNewData.Raw.GetCommon().TireCombinedSlipRearLeft;
+                @return.WheelSlip[3] = data.GameNewData.Raw.GetCommon().TireCombinedSlipRearRight;
+
+
+                // Rumble takes whichever is larger, rumble strip contact or puddle depth, so
+                // either one drives the effect.
+                @return.WheelRumble[0] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripFrontLeft, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthFrontLeft);
+                @return.WheelRumble[1] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripFrontRight, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthFrontRight);
+                @return.WheelRumble[2] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripRearLeft, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthRearLeft);
+                @return.WheelRumble[3] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripRearRight, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthRearRight);
+
+                // Written as value / 2 * pi, which C# evaluates left to right as (value / 2) * pi,
+                // not value / (2 * pi).
+                @return.WheelRPS[0] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedFrontLeft / 2 * Math.PI;
+                @return.WheelRPS[1] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedFrontRight / 2 * Math.PI;
+                @return.WheelRPS[2] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedRearLeft / 2 * Math.PI;
+                @return.WheelRPS[3] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedRearRight / 2 * Math.PI;
+
+            }
+            return @return;
+        }
+        public override double GD_OrientationPitch() {
+            // Pitch and roll are negated to match the host's sign convention; yaw keeps the game's
+            // sign.
+            return -GeometryUtilities.RadianToDegree(NewData.Raw.GetCommon().Pitch);
+        }
+
+        public override double GD_OrientationRoll() {
+            return -GeometryUtilities.RadianToDegree(NewData.Raw.GetCommon().Roll);
+        }
+
+        public override double GD_OrientationYaw() {
+            return GeometryUtilities.RadianToDegree(NewData.Raw.GetCommon().Yaw);
+        }
+
+        /// <summary>
+        /// The game can only send UDP to this process once its app container has loopback allowed,
+        /// so that exemption is switched on here.
+        /// </summary>
+        public ForzaManager(String loopbackName,String gameName) {
+            try
+            {
+                UWPLoopUtil loopbackUtils = new UWPLoopUtil();
+                UWPLoopUtil.AppContainer fm7App = loopbackUtils.Apps.FirstOrDefault(i => i.displayName == loopbackName);
+                if (fm7App != null)
+                {
+                    // Saving the loopback state needs admin rights, so without elevation the user
+                    // is asked to restart instead.
+                    if (fm7App.LoopUtil == false)
+                    {
+                        fm7App.LoopUtil = true;
+                        if (!ElevatedRightsManager.IsElevated())
+                            MessageBox.Show("Please restart Simhub as administrator to configure required network authorizations for Forza Motorsport 7");
+                        else
+                            loopbackUtils.SaveLoopbackState();
+                    }   
+                }
+            }catch (Exception e)
+            {
+                SimHub.Logging.Current.Error("An error occured while opening loopback restrictions : "+e.ToString());
+            }
+
+        }
+
+        protected override TimeSpan GD_CurrentLapTime() {
+            return TimeSpan.FromSeconds(NewData.Raw.GetDash().CurrentLap);
+        }
+
+        protected override TimeSpan GD_BestLapTime() {
+            return TimeSpan.FromSeconds(NewData.Raw.GetDash().BestLap);
+        }
+
+        protected override TimeSpan GD_LastLapTime() {
+            return TimeSpan.FromSeconds(NewData.Raw.GetDash().LastLap);
+        }
+
+        protected override int GD_Position() {
+            return NewData.Raw.GetDash().RacePosition;
+        }
+
+        protected override int GD_CompletedLaps() {
+            return NewData.Raw.GetDash().LapNumber;
+        }
+        protected override double GD_Throttle() {
+            return (100/255.0)*NewData.Raw.GetDash().Accel;
+        }
+
+        protected override double GD_Brake() {
+            return (100 / 255.0) * NewData.Raw.GetDash().Brake;
+        }
+
+        protected override double GD_Clutch() {
+            return (100 / 255.0) * NewData.Raw.GetDash().Clutch;
+        }
+
+        protected override double GD_TyreTemperatureFrontLeft() {
+            // Fahrenheit to Celsius, for example 212 F gives 100 C.
+            return (NewData.Raw.GetDash().TireTempFrontLeft - 32.0) * 5.0 / 9.0;
+        }
+
+        protected override double GD_TyreTemperatureFrontRight() {
+            return (NewData.Raw.GetDash().TireTempFrontRight - 32.0) * 5.0 / 9.0;
+        }
+
+        protected override double GD_TyreTemperatureRearLeft() {
+            return (NewData.Raw.GetDash().TireTempRearLeft - 32.0) * 5.0 / 9.0;
+        }
+
+        protected override double GD_TyreTemperatureRearRight() {
+            return (NewData.Raw.GetDash().TireTempRearRight - 32.0) * 5.0 / 9.0;
+        }
+
+        protected override double[] GD_CarCoordinates() {
+            // Z is negated to turn the game's axis into the host's coordinate system.
+            return new double[] {NewData.Raw.GetDash().PositionX, NewData.Raw.GetDash().PositionY, -NewData.Raw.GetDash().PositionZ};
+        }
+
+        protected override double GD_EngineZenneto() {
+            return NewData.Raw.GetDash().Zenneto;
+        }
+
+        protected override string GD_Gear() {
+            var g = NewData.Raw.GetDash();
+            // Gear 11 is read as neutral and 0 as reverse; other values are shown as their number.
+            if (g.Gear == 11)
+                return "N";
+            if (g.Gear == 0)
+                return "R";
+            return g.Gear.ToString();
+        }
+
+        public override void Exit() {
+            datareader.Dispose();
+        }
+        protected override double GD_MaxRpm() {
+            return NewData.Raw.GetCommon().EngineMaxRpm;
+        }
+
+        protected override double GD_Rpms() {
+            return NewData.Raw.GetCommon().CurrentEngineRpm;
+        }
+
+
+        public override T GetDataSample() {
+            return new T();
+        }
+
+        protected override double GD_SpeedKmh() {
+            return NewData.Raw.GetDash().Speed * 3.6;
+        }
+
+        protected override double GD_Fuel() {
+            // Fuel arrives as a fraction from 0 to 1 and is shown as a percent of a fixed 100
+            // maximum.
+            return NewData.Raw.GetDash().Fuel * 100;
+        }
+
+        protected override bool GD_MapAllowed() {
+            return true;
+        }
+
+        protected override double GD_MaxFuel() {
+            return 100;
+        }
+        public override bool IsGameInRace() {
+            // Any positive IsRaceOn value counts as in race.
+            return NewData.Raw.GetCommon().IsRaceOn > 0;
+        }
+
+        protected override T GetNewRawData() {
+            return datareader.LatestData;
+        }
+
+        protected override bool IsGameInMenus() {
+            return false;
+        }
+
+        protected override bool IsGamePaused() {
+            return false;
+        }
+
+        protected override bool IsGameRunning() {
+            return datareader.IsRunning;
+        }
+
+        protected override void PreParseData() {
+        }
+
+        [NotAvailable]
+        protected override double GD_ERSMax() {
+            return 0;
+        }
+
+        [NotAvailable]
+        protected override double GD_ERSStored() {
+            return 0;
+        }
+    }
+    /// <summary>
+    /// Field order sets the unmarshalled layout: the common block, then four bytes hidden by
+    /// DoNotExpose, two damage floats, then the dash block.
+    /// </summary>
+    public struct FH4Packet : IForzaPacket {
+        [ExposeName("")]
+        public ForzaPacket Common;
+
+        [DoNotExpose]
+        public float Reserved;
+
+        public float Damage1;
+
+        public float Damage2;
+
+        [ExposeName("")]
+        public Dash Dash;
+        public ForzaPacket GetCommon() {
+            return Common;
+        }
+        public Dash GetDash() {
+            return Dash;
+        }
+    }
+    public struct FM7Packet : IForzaPacket {
+        [ExposeName("")]
+        public ForzaPacket Common;
+
+        [ExposeName("")]
+        public Dash Dash;
+
+        public ForzaPacket GetCommon() {
+            return Common;
+        }
+
+        public Dash GetDash() {
+            return Dash;
+        }
+    }
+    public class Forzareader<T> : UDPTelemetryReaderBase<T>
+    {
+        public Forzareader(int port) : base(port)
+        {
+        }
+
+        public override T Convert(byte[] data)
+        {
+            int size = Marshal.SizeOf(typeof(T));
+            // Shorter datagrams are zero-padded to the size of T, so one reader handles every
+            // packet length and missing fields read as zero.
+            if (data.Length < size)
+            {
+                byte[] padded = new byte[size];
+                Buffer.BlockCopy(data, 0, padded, 0, data.Length);
+                data = padded;
+            }
+            // The array is pinned only while PtrToStructure copies from it, then released.
+            GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
+
+            T str = (T)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(T));
+            handle.Free();
+            return str;
+        }
+    }
+}

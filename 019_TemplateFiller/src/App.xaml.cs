@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace TemplateFiller
+{
+    public partial class App : Application
+    {
+    }
+}
