@@ -26,7 +26,6 @@ namespace ArqSerialLib
             this.Serial.DtrEnable = true; 
             DatagramMaxLength = datagramMaxLength;
             MaxAheadDatagrams = maxAheadDatagrams;
-            this.Serial.ReceivedBytesThreshold = 1;
         }
 
         public ArqSerial(SerialPort sp, int datagramMaxLength = 10, int maxAheadDatagrams = 2)
@@ -37,7 +36,6 @@ namespace ArqSerialLib
             this.Serial.DtrEnable = true;
             DatagramMaxLength = datagramMaxLength;
             MaxAheadDatagrams = maxAheadDatagrams;
-            this.Serial.ReceivedBytesThreshold = 1;
         }
 
         /// <summary>
@@ -255,7 +253,7 @@ namespace ArqSerialLib
                 {
                     // ignored
                 }
-            }) { Priority = ThreadPriority.Normal }.Start();
+            }) { Priority = ThreadPriority.Normal, IsBackground = true }.Start();
 		}
 
         public byte ReadByte()

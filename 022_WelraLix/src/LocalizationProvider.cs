@@ -15,7 +15,14 @@ namespace WelraLix
 		static object lockObj = new object();
 		private static LocalizationProvider instance;
 		private static readonly object padlock = new object();
-		private static bool DesignMode = DesignerProperties.GetIsInDesignMode(new DependencyObject());
+		// The designer check is made through a lambda so that the type still loads where WPF is absent (Mono).
+		private static bool DesignMode = IsInDesignMode(() => DesignerProperties.GetIsInDesignMode(new DependencyObject()));
+
+		private static bool IsInDesignMode(Func<bool> check)
+		{
+			try { return check(); }
+			catch (Exception) { return false; }
+		}
 
 		private List<Language> _Languages = new List<Language>();
 		public List<Language> Languages

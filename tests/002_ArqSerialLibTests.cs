@@ -1,0 +1,28 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using ArqSerialLib;
+using Xunit;
+
+public class ArqSerialLibTests
+{
+    // Mono's SerialPort cannot open a pty (it sets DTR through an ioctl a pty refuses), so the frames
+    // are taken from the datagrams ArqSerial builds before it writes them to the port.
+    static List<byte[]> Frames(ArqSerial arq, params byte[] data)
+    {
+        var datagrams = (IEnumerable)typeof(ArqSerial).GetMethod("GetDatagrams", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(arq, new object[] { data.ToList() });
+        return datagrams.Cast<object>().Select(d => ((IEnumerable<byte>)d.GetType().GetMethod("GetData").Invoke(d, null)).ToArray()).ToList();
+    }
+
+    [Fact]
+    public void OutgoingFrameCarriesCrc8()
+    {
+        var arq = new ArqSerial("unused", 115200, datagramMaxLength: 3);
+        var frames = Frames(arq, 0x10, 0x20, 0x30, 0x40);
+
+        Assert.Equal(new byte[] { 1, 1, 255, 3, 0x10, 0x20, 0x30, CRC8.ComputeChecksum(255, 3, 0x10, 0x20, 0x30) }, frames[0]);
+        Assert.Equal(new byte[] { 1, 1, 0, 1, 0x40, CRC8.ComputeChecksum(0, 1, 0x40) }, frames[1]);
+        Assert.NotEqual(frames[0][7], CRC8.ComputeChecksum(255, 3, 0x10, 0x21, 0x30));
+    }
+}
