@@ -131,6 +131,7 @@ namespace BA63Driver
 
         public void Dispose()
         {
+            device?.Close();
         }
 
         public void Clear()

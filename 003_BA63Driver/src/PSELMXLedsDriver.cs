@@ -127,6 +127,7 @@ namespace BA63Driver
 
         public void Dispose()
         {
+            hs?.Dispose();
         }
 
         public void Clear()

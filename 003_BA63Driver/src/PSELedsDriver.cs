@@ -75,12 +75,7 @@ namespace BA63Driver
             {
                 try
                 {
-                    byte[] buff = new byte[32];
-
-                    buff[1] = 0x40;
-                    // Reset writes a 32-byte report with 0x40 in byte 1, shorter than the 37-byte
-                    // reports used for colour data.
-                    device.write(buff);
+                    SendLeds(new System.Drawing.Color[16], 0);
                 }
                 catch
                 {
