@@ -1,5 +1,5 @@
 using MathNet.Numerics.Interpolation;
-using SimHub.Logging;
+using static SimHub.Logging;
 using System;
 using System.Collections.Generic;
 using System.IO;

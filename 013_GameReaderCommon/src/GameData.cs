@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
-using ACSharedMemory;
 using log4net;
 using Newtonsoft.Json;
 using WoteverCommon;

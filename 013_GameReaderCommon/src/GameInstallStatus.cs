@@ -1,14 +1,25 @@
 namespace GameReaderCommon
 {
     /// <summary>
-    /// GameNotDetected is the first member and therefore the default value.
+    /// The states the install managers report; Unknown is the first member and therefore the
+    /// default value.
     /// </summary>
     public enum GameInstallStatus
     {
-        GameNotDetected,
-        GameNotConfigured,
-        GameConfigured,
-        GameDetectionError,
-        GameInstalled
+        Unknown,
+        NotFound,
+        NotSupported,
+        Installed,
+        NotInstalled,
+        Configured,
+        NotConfigured,
+        ReadyToRun,
+        RequiresConfiguration,
+        ReadyForGame,
+        DisabledForGame,
+        ok,
+        mismatch,
+        disabledForDifferentUDPPort,
+        fileAccessError
     }
 }

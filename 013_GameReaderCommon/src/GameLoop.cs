@@ -104,8 +104,9 @@ namespace GameReaderCommon
 						interval = value;
 						// Capped at 60 frames per second. Example: interval 10 gives 1000/10 =
 						// 100, capped to 60. An interval of 0 divides to infinity and is then
-						// capped at 60.
-						TargetFramerate = (int)Math.Round(Math.Min(1000d / value, 60d), 0);
+						// capped at 60. At least 1 frame per second, so long or negative
+						// intervals never give a zero or negative rate.
+						TargetFramerate = (int)Math.Max(1, Math.Round(Math.Min(1000d / value, 60d), 0));
 						// Restarts the schedule from frame 1 so the old plan does not carry over
 						// to the new rate.
 						id = 1;

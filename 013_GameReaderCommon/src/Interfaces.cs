@@ -120,6 +120,10 @@ namespace GameReaderCommon
         /// </summary>
         ReplayModes ReplayMode { get; set; }
         /// <summary>
+        /// Replay records played per update while replaying.
+        /// </summary>
+        uint ReplaySpeed { get; set; }
+        /// <summary>
         /// Gets the available replay files
         /// </summary>
         /// <returns></returns>

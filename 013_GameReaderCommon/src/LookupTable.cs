@@ -1,4 +1,4 @@
-using SimHub.Logging;
+using static SimHub.Logging;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

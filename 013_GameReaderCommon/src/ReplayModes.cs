@@ -1,12 +1,14 @@
 namespace GameReaderCommon
 {
     /// <summary>
-    /// Live is the default; Record and Replay work with ReplayPath.
+    /// Live is the default; Record and Replay work with ReplayPath. Playback is another name for
+    /// Replay.
     /// </summary>
     public enum ReplayModes
     {
         Live,
         Record,
-        Replay
+        Replay,
+        Playback = Replay
     }
 }

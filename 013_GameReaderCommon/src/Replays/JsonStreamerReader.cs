@@ -26,9 +26,11 @@ namespace GameReaderCommon.Replays
         {
             fileStream = new FileStream(fileName, FileMode.Open);
             var stream = new StreamReader(new GZipStream(fileStream, CompressionMode.Decompress));
-            serializer = new Newtonsoft.Json.JsonSerializer();
+            serializer = new Newtonsoft.Json.JsonSerializer { TypeNameHandling = TypeNameHandling.Auto };
             jsonReader = new JsonTextReader(stream);
-            // Needed because the writer puts the records back to back with no enclosing array.
+            // Reads the type names the writer stores, so derived and object-typed members come back
+            // as their own types. Needed because the writer puts the records back to back with no
+            // enclosing array.
             jsonReader.SupportMultipleContent = true;
         }
 
@@ -73,7 +75,7 @@ namespace GameReaderCommon.Replays
         {
             fileStream.Position = 0;
             var stream = new StreamReader(new GZipStream(fileStream, CompressionMode.Decompress));
-            serializer = new Newtonsoft.Json.JsonSerializer();
+            serializer = new Newtonsoft.Json.JsonSerializer { TypeNameHandling = TypeNameHandling.Auto };
             jsonReader = new JsonTextReader(stream);
             jsonReader.SupportMultipleContent = true;
         }

@@ -1,4 +1,4 @@
-using SimHub.Logging;
+using static SimHub.Logging;
 using System;
 using System.Diagnostics;
 using System.Linq;

@@ -1,0 +1,41 @@
+using Newtonsoft.Json;
+using System.IO;
+
+namespace WoteverCommon
+{
+    /// <summary>
+    /// JSON text and file helpers. Reading a missing or unreadable file gives default(T); writing
+    /// creates the target folder first.
+    /// </summary>
+    public static class JsonExtensions
+    {
+        public static string ToJson(this object obj) => JsonConvert.SerializeObject(obj, Formatting.Indented);
+
+        public static T FromJson<T>(this string json) => JsonConvert.DeserializeObject<T>(json);
+
+        public static T FromJsonFile<T>(this string path, JsonSerializerSettings settings = null)
+        {
+            try
+            {
+                return File.Exists(path) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(path), settings) : default(T);
+            }
+            catch
+            {
+                return default(T);
+            }
+        }
+
+        public static T FromJsonFileOrDefault<T>(this string path) => FromJsonFile<T>(path);
+
+        public static void ToJsonFile(this object obj, string path, bool indented = true) => WriteJson(path, JsonConvert.SerializeObject(obj, indented ? Formatting.Indented : Formatting.None));
+
+        public static void ToJsonFile(this object obj, string path, JsonSerializerSettings settings) => WriteJson(path, JsonConvert.SerializeObject(obj, Formatting.Indented, settings));
+
+        private static void WriteJson(string path, string json)
+        {
+            var folder = Path.GetDirectoryName(Path.GetFullPath(path));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(path, json);
+        }
+    }
+}
