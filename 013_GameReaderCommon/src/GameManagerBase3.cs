@@ -623,8 +623,8 @@ namespace GameReaderCommon
 		/// </summary>
 		void RaiseGameEvents(StatusData<rawDataType> d, StatusData<rawDataType> o)
 		{
-			if (d.CarModel != lastCar) CarChanged?.Invoke(lastCar = d.CarModel, this);
-			if (d.TrackCode != lastTrack) TrackChanged?.Invoke(lastTrack = d.TrackCode, this);
+			if (d.CarModel != lastCar) { lastCar = d.CarModel; CarChanged?.Invoke(lastCar, this); }
+			if (d.TrackCode != lastTrack) { lastTrack = d.TrackCode; TrackChanged?.Invoke(lastTrack, this); }
 			CheckSessionRestart();
 
 			var trigger = NewLapTrigger;

@@ -686,7 +686,10 @@ namespace SimBin
                 DefaultMaxSpeed = 150,
             };
 
-            // The previous sample is read, so the feedback trails the live data by one update.
+            // The previous sample is read, so the feedback trails the live data by one update; the
+            // first sample has none.
+            if (data.GameOldData == null)
+                return feedback;
             float shake = data.GameOldData.Raw.vertical;
             // Lateral is clamped to +/-14 so the side weights below stay between 0 and 2 before
             // they are clamped again.

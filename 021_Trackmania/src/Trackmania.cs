@@ -745,11 +745,12 @@ namespace Trackmania
 
         /// <summary>
         /// A race finishing is seen as the state moving from running to finished between two
-        /// consecutive samples; missing that transition means the race is not counted.
+        /// consecutive samples (none on the first sample); missing that transition means the race
+        /// is not counted.
         /// </summary>
         protected override void PreParseData()
         {
-            if (this.OldData.Raw.Race.State == ERaceState.ERaceState_Running &&
+            if (this.OldData != null && this.OldData.Raw.Race.State == ERaceState.ERaceState_Running &&
                 this.NewData.Raw.Race.State == ERaceState.ERaceState_Finished)
             {
                 lapNumber++;

@@ -1,11 +1,9 @@
+// Stand-in for the reader of "FF01" replay files: nothing in the program writes that format and
+// its layout is not known, so opening such a file reports it as unsupported.
 using System;
 
 namespace GameReaderCommon.Replays
 {
-    /// <summary>
-    /// Stand-in for the reader of "FF01" replay files: nothing in the program writes that format and
-    /// its layout is not known, so opening such a file reports it as unsupported.
-    /// </summary>
     public class ReplayReader<T> : IReplayReader<T>
     {
         public ReplayReader(string fileName)
