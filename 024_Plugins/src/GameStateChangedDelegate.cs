@@ -1,0 +1,4 @@
+namespace SimHub.Plugins
+{
+    public delegate void GameStateChangedDelegate(bool running, PluginManager manager);
+}

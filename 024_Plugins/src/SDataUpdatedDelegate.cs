@@ -1,0 +1,6 @@
+using GameReaderCommon;
+
+namespace SimHub.Plugins
+{
+    public delegate void SDataUpdatedDelegate(ref GameData data, PluginManager manager);
+}
