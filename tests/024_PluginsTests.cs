@@ -12,22 +12,24 @@ using Trackmania;
 using Trackmania.MMF;
 using Xunit;
 
-[Collection("ManiaPlanet_Telemetry")]
-public class PluginsTests
+/// <summary>
+/// Switches to a game as MainWindow.ChangeGame does: catalogue entry, reader, UDP port and forwards
+/// (when the reader listens and a port is given), plugin manager, Start, and its ToggleRecord action.
+/// </summary>
+internal static class GameSwitch
 {
-    static readonly string Replays = Path.Combine(Path.GetTempPath(), "replays-024");
-
-    public PluginsTests() => File.Delete("PluginsData\\PluginManagerSettings.json");
-
-    /// <summary>
-    /// Switches to a game as MainWindow.ChangeGame does, with its ToggleRecord action.
-    /// </summary>
-    static PluginManager SwitchTo(string code)
+    public static PluginManager To(string code, string replayPath = "Replays", int udpPort = 0)
     {
         var game = Configuration.Games.First(i => i.Code == code);
         var manager = (IGameManager)Activator.CreateInstance(game.CurrentReader.Type);
         manager.SetGameName(game.Code);
-        manager.ReplayPath = Replays;
+        manager.ReplayPath = replayPath;
+        if (manager is IUDPGame udp && udpPort > 0)
+        {
+            game.CurrentReader.CurrentUdpPort = udpPort;
+            udp.UDPPort = game.CurrentReader.CurrentUdpPort;
+            if (manager is IUDPForward forward) forward.UDPForwardTargets = game.CurrentReader.GetUdpForwards();
+        }
         var plugins = new PluginManager(manager, PluginFinder.GetUserPluginsAsync().Result);
         game.Instance = manager;
         manager.DataUpdated += (d, m) => manager.UpdateInterval = game.GetLatency();
@@ -37,10 +39,25 @@ public class PluginsTests
         return plugins;
     }
 
-    static void Stop(PluginManager plugins)
+    public static void Stop(PluginManager plugins)
     {
         plugins.GameManager.Stop();
         plugins.End(false);
+    }
+}
+
+[Collection("ManiaPlanet_Telemetry")]
+public class PluginsTests
+{
+    static readonly string Replays = Path.Combine(Path.GetTempPath(), "replays-024");
+
+    public PluginsTests() => File.Delete("PluginsData\\PluginManagerSettings.json");
+
+    static PluginManager SwitchTo(string code) => GameSwitch.To(code, Replays);
+
+    static void Stop(PluginManager plugins)
+    {
+        GameSwitch.Stop(plugins);
         if (Directory.Exists(Replays))
             Directory.Delete(Replays, true);
     }
