@@ -11,6 +11,7 @@ namespace GameReaderCommon
         None = 0,
         Racing = 1,
         Flight = 2,
-        Guns = 4
+        Guns = 4,
+        Sound = 8
     }
 }

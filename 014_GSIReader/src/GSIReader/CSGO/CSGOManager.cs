@@ -57,7 +57,7 @@ namespace GSIReader.CSGO
             // A shot is a clip drop under the same weapon name; a switch or a null weapon gives
             // false.
             return new FeedbackData {
-                AmmoShot = NewData.Raw.CurrentWeapon?.Name == OldData.Raw.CurrentWeapon?.Name && NewData.Raw.CurrentWeapon?.AmmoClip < OldData.Raw.CurrentWeapon?.AmmoClip
+                AmmoShot = NewData.Raw.CurrentWeapon?.Name == OldData?.Raw.CurrentWeapon?.Name && NewData.Raw.CurrentWeapon?.AmmoClip < OldData?.Raw.CurrentWeapon?.AmmoClip
             };
         }
 
@@ -135,7 +135,7 @@ namespace GSIReader.CSGO
             if(NewData.Raw.Round != null) {
                 if (NewData.Raw.Round.Bomb == BombState.Planted) {
                     // Restarts only on entering Planted, so the count carries across samples.
-                    if (OldData.Raw.Round?.Bomb != BombState.Planted)
+                    if (OldData?.Raw.Round?.Bomb != BombState.Planted)
                         lastBombStart = DateTime.Now;
                     // 40 s countdown: 12.5 s after planting gives 27.5; not clamped at zero.
                     NewData.Raw.BombRemainingTime = 40 - (DateTime.Now - lastBombStart).TotalSeconds;

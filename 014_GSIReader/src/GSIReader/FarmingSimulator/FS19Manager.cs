@@ -125,12 +125,12 @@ namespace GSIReader.FarmingSimulator
         }
 
         /// <summary>
-        /// Relies on GetDataSample having loaded Keys first. Any key not seen before is saved to
-        /// disk and published as a changed sample.
+        /// Loads Keys through GetDataSample when no sample was taken yet. Any key not seen before is
+        /// saved to disk and published as a changed sample.
         /// </summary>
         protected override Packet GetNewRawData()
         {
-
+            if (Keys == null) GetDataSample();
             var newKeys = false;
             foreach (var key in datareader.LastData.Telemetry.Keys)
             {

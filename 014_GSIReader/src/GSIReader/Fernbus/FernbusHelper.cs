@@ -19,6 +19,10 @@ namespace GSIReader.Fernbus
         public static HttpClient HttpClient { get; }
         private static byte[] crlf = Encoding.UTF8.GetBytes("\r\n");
         private static Socket socket;
+        /// <summary>
+        /// Port of the game's local HTTP interface on this machine.
+        /// </summary>
+        public static int Port { get; set; } = 37337;
 
         /// <summary>
         /// Tunes the framework's connection pool for the local endpoint. GetString below does not
@@ -63,14 +67,14 @@ namespace GSIReader.Fernbus
         }
 
         /// <summary>
-        /// Sends one HTTP/1.1 GET on a fresh socket and returns the body as ASCII. Each call opens
+        /// Sends one HTTP/1.1 GET on a fresh socket and returns the body as UTF-8 text. Each call opens
         /// and closes its own connection.
         /// </summary>
         private static string GetString(string path)
         {
 
             string ipAdress = "127.0.0.1";
-            int portNumber = 37337;
+            int portNumber = Port;
             IPEndPoint ep = new IPEndPoint(IPAddress.Parse(ipAdress), portNumber);
             Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             s.Connect(ep);
@@ -123,7 +127,7 @@ namespace GSIReader.Fernbus
                     }
                 }
 
-                return Encoding.ASCII.GetString(body);
+                return Encoding.UTF8.GetString(body);
             }
             finally
             {

@@ -1,6 +1,7 @@
 using GameReaderCommon;
 using GameReaderCommon.Feedback;
 using GSIReader.Fernbus.Models;
+using CurrentVehicle = GSIReader.Fernbus.Models.CurrentVehicle;
 
 namespace GSIReader.Fernbus
 {

@@ -30,10 +30,9 @@ namespace GSIReader.Fernbus.Models.CurrentVehicle
         public long Mass { get; set; }
         public long Steering { get; set; }
         /// <summary>
-        /// Declared as long, so a fractional throttle in the JSON fails to deserialize instead of
-        /// being truncated. Gearbox.Clutch is typed the same way.
+        /// A 0..1 fraction, like Brake and Gearbox.Clutch.
         /// </summary>
-        public long Throttle { get; set; }
+        public double Throttle { get; set; }
         public double Brake { get; set; }
         public bool FixingBrake { get; set; }
         public double Load { get; set; }
@@ -121,7 +120,7 @@ namespace GSIReader.Fernbus.Models.CurrentVehicle
         /// Cast to int for the host's maximum gear count.
         /// </summary>
         public long GearCount { get; set; }
-        public long Clutch { get; set; }
+        public double Clutch { get; set; }
         public string AutomaticMode { get; set; }
     }
 

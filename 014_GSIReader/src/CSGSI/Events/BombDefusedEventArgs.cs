@@ -1,0 +1,9 @@
+// Stands in for the CSGSI library (not served): the arguments of its BombDefusedHandler, which nothing raises here.
+using System;
+
+namespace CSGSI.Events
+{
+    public class BombDefusedEventArgs : EventArgs
+    {
+    }
+}
