@@ -1,4 +1,3 @@
-using ACToolsUtilities.Serialisation;
 using GameReaderCommon;
 using GameReaderCommon.Feedback;
 using Newtonsoft.Json;
@@ -140,6 +139,11 @@ namespace WarThunder
 
         private const string baseUrl = "http://127.0.0.1:8111/";
 
+        /// <summary>
+        /// Port of the game's local web server.
+        /// </summary>
+        public static int Port { get; set; } = 8111;
+
         public static Indicators GetIndicators()
         {
             return JsonConvert.DeserializeObject<Indicators>(GetString("/indicators"));
@@ -159,8 +163,7 @@ namespace WarThunder
         static string GetString(string path)
         {
             const string ip = "127.0.0.1";
-            const int port = 8111;
-            var endPoint = new IPEndPoint(IPAddress.Parse(ip), port);
+            var endPoint = new IPEndPoint(IPAddress.Parse(ip), Port);
             var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             // The request ends here with no blank line; the separate crlf send below supplies the
             // header terminator.
@@ -410,7 +413,6 @@ namespace WarThunder
                 // Reads the snapshots kept by the poll task rather than asking the server, so this
                 // call does not wait on the network for the state and indicators it returns.
                 var state = lastState;
-                WarThunderInfoHelper.GetState();
                 var indicators = lastIndicators;
                 data = new WTData()
                 {

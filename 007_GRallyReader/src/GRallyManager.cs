@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using GameReaderCommon;
+using Feedback = GameReaderCommon.Feedback;
 
 namespace GRallyReader
 {
@@ -82,13 +84,13 @@ namespace GRallyReader
         };
 
         /// <summary>
-        /// The sample must allocate the four wheel entries, because the tyre getters index mWheel
-        /// directly and would fail on a null array.
+        /// The sample must allocate the four wheel entries and their tread temperatures, because the
+        /// tyre getters index them directly and would fail on a null array.
         /// </summary>
         public override gRally_Telemetry GetDataSample()
              => new gRally_Telemetry()
              {
-                 mWheel = new InfoWheel[4]
+                 mWheel = Enumerable.Range(0, 4).Select(i => new InfoWheel { mTreadTemperature = new float[3] }).ToArray()
              };
 
         /// <summary>
@@ -304,11 +306,8 @@ namespace GRallyReader
         [NotAvailable]
         protected override int GD_TCLevel() => 0;
 
-        /// <summary>
-        /// Throttle is passed on without the ×100 scaling used for brake, clutch and handbrake.
-        /// </summary>
         protected override double GD_Throttle()
-            => NewData.Raw.mThrottle;
+            => NewData.Raw.mThrottle * 100;
 
         protected override int GD_TotalLaps()
             => 0;
@@ -319,12 +318,8 @@ namespace GRallyReader
         protected override double GD_TrackLength()
             => NewData.Raw.mTrackSize;
 
-        /// <summary>
-        /// The track name is the text form of mTrackSize, the same field that gives the track
-        /// length.
-        /// </summary>
-        protected override string GD_TrackName()
-            => NewData.Raw.mTrackSize.ToString();
+        [NotAvailable]
+        protected override string GD_TrackName() => null;
 
         [NotAvailable]
         protected override double GD_Turbo() => 0;

@@ -11,6 +11,8 @@ namespace GameReaderCommon
         None = 0,
         Racing = 1,
         Flight = 2,
-        Guns = 4
+        Guns = 4,
+        Speed = 8,
+        RPM = 16
     }
 }

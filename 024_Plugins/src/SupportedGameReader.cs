@@ -35,6 +35,12 @@ namespace SimHub.Plugins
 
         public string HelpPath { get => helpPath ?? Game?.HelpPath; set => helpPath = value; }
 
+        /// <summary>
+        /// An install manager type (assembly-qualified) for a reader several games share; it takes
+        /// the place of the reader's attribute.
+        /// </summary>
+        public string InstallManager { get; set; }
+
         [JsonIgnore]
         public Type Type
         {
@@ -98,13 +104,14 @@ namespace SimHub.Plugins
         public string GetUdpForwardString(List<IPEndPoint> targets) => string.Join(", ", targets ?? new List<IPEndPoint>());
 
         /// <summary>
-        /// The install manager the reader names with a [GameInstallManager] or
+        /// The install manager the games list or the reader names with a [GameInstallManager] or
         /// [GamePakInstallManager] attribute, given the current UDP port and Steam install path;
         /// null when it names none.
         /// </summary>
         public IGameInstallManager GetInstallManager()
         {
-            var installManager = Type?.GetCustomAttributes(true).OfType<IGameInstallManagerAttribute>().FirstOrDefault()?.CreateInstance();
+            IGameInstallManagerAttribute attribute = InstallManager != null ? new GameInstallManagerAttribute(System.Type.GetType(InstallManager, true)) : Type?.GetCustomAttributes(true).OfType<IGameInstallManagerAttribute>().FirstOrDefault();
+            var installManager = attribute?.CreateInstance();
             installManager?.SetUDPPort(CurrentUdpPort);
             installManager?.SetSteamInstallPath(Game.DetectedInstallPath);
             return installManager;
