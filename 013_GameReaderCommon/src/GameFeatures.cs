@@ -12,6 +12,8 @@ namespace GameReaderCommon
         Racing = 1,
         Flight = 2,
         Guns = 4,
-        Sound = 8
+        Sound = 8,
+        Speed = 16,
+        RPM = 32
     }
 }

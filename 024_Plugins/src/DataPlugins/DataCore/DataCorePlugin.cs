@@ -31,6 +31,9 @@ namespace SimHub.Plugins.DataPlugins.DataCore
         PluginManager manager;
         Type gameType;
         bool rawExposed;
+        // The snapshot the last data update delivered: the game's NewData is replaced before the
+        // reader fills it, so properties read from another thread would see it half filled.
+        StatusDataBase published;
 
         /// <summary>
         /// The number of data updates in the last second.
@@ -55,7 +58,7 @@ namespace SimHub.Plugins.DataPlugins.DataCore
             gameType = game.GetType();
             pluginManager.AddProperty(Prefix + "DataUpdateFps", () => DataUpdateFps);
             Expose(Prefix, typeof(GameData), () => game.GameData, false, MaxDepth, null);
-            Expose(Prefix + "GameData.", typeof(StatusDataBase), () => game.GameData?.NewData, false, 0, null);
+            Expose(Prefix + "GameData.", typeof(StatusDataBase), () => published, false, 0, null);
 
             foreach (var name in Events)
                 pluginManager.AddEvent<DataCorePlugin>(name);
@@ -71,12 +74,12 @@ namespace SimHub.Plugins.DataPlugins.DataCore
         {
             lock (updates)
                 updates.Enqueue(DateTime.Now);
-            var raw = data.NewData?.GetRawDataObject();
+            published = data.NewData;
+            var raw = published?.GetRawDataObject();
             if (!rawExposed && raw != null)
             {
                 rawExposed = true;
-                var game = pluginManager.GameManager;
-                Expose(Prefix + "GameRawData.", raw.GetType(), () => game.GameData?.NewData?.GetRawDataObject(), false, 0, raw);
+                Expose(Prefix + "GameRawData.", raw.GetType(), () => published?.GetRawDataObject(), false, 0, raw);
             }
         }
 
