@@ -1,5 +1,5 @@
 using GameReaderCommon;
-using SimHub.Logging;
+using SimHub;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,11 +60,10 @@ namespace LFSReader
 				var configfile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "BeamNG.drive\\settings\\cloud\\game-settings-cloud.ini");
 				if (File.Exists(configfile))
 				{
-					var content = File.ReadAllText(configfile);
-					// Values must be followed by a carriage return, so a value on the last line
-					// without a line ending, or a file with bare LF endings, reports mismatch.
-					if (content.Contains("outgaugePort = " + this.UDPPort + "\r")
-					 && content.Contains("outgaugeEnabled = true\r"))
+					var lines = File.ReadAllLines(configfile);
+					// Whole lines are compared, whatever the line endings.
+					if (lines.Contains("outgaugePort = " + this.UDPPort)
+					 && lines.Contains("outgaugeEnabled = true"))
 					{
 						return GameInstallStatus.ok;
 					}

@@ -307,7 +307,7 @@ namespace LFSReader
         {
             // Each axis is divided by 65536. X and Z are negated, and Y and Z swap places. For
             // example, a raw X of 131072 gives -2.
-            return new double[] { -NewData.Raw.Pos.X / 65536, -NewData.Raw.Pos.Z / 65536, NewData.Raw.Pos.Y / 65536 };
+            return new double[] { -NewData.Raw.Pos.X / 65536.0, -NewData.Raw.Pos.Z / 65536.0, NewData.Raw.Pos.Y / 65536.0 };
         }
 
 

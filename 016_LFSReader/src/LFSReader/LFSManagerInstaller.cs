@@ -1,6 +1,6 @@
 using GameReaderCommon;
 using Microsoft.Win32;
-using SimHub.Logging;
+using SimHub;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -27,8 +27,8 @@ namespace LFSReader
         {
             // Either the left flag or the both-sides flag lights the left indicator, so hazards
             // show on both sides.
-            if (((OutGaugeEventArgsEx)base.NewData).Raw.ShowLights.HasFlag(DashLightFlags.DL_SIGNAL_L) ||
-                ((OutGaugeEventArgsEx)base.NewData).Raw.ShowLights.HasFlag(DashLightFlags.DL_SIGNAL_ANY))
+            if (NewData.Raw.ShowLights.HasFlag(DashLightFlags.DL_SIGNAL_L) ||
+                NewData.Raw.ShowLights.HasFlag(DashLightFlags.DL_SIGNAL_ANY))
                 return 1;
 
             return 0;
@@ -37,8 +37,8 @@ namespace LFSReader
         public override int GD_TurnIndicatorRight()
         {
             // Mirrors the left indicator: the right flag or the both-sides flag gives 1.
-            if (((OutGaugeEventArgsEx)base.NewData).Raw.ShowLights.HasFlag(DashLightFlags.DL_SIGNAL_R) ||
-                ((OutGaugeEventArgsEx)base.NewData).Raw.ShowLights.HasFlag(DashLightFlags.DL_SIGNAL_ANY))
+            if (NewData.Raw.ShowLights.HasFlag(DashLightFlags.DL_SIGNAL_R) ||
+                NewData.Raw.ShowLights.HasFlag(DashLightFlags.DL_SIGNAL_ANY))
                 return 1;
 
             return 0;
@@ -115,9 +115,9 @@ namespace LFSReader
                 if (datareader != null)
                 {
                     // The old reader is disposed before the new one is created, so both never hold
-                    // a reader at once. The forward list is then read from the disposed reader.
-                    datareader.Dispose();
+                    // a reader at once. The forward list is read before it is disposed.
                     forwardTargets = datareader.outGauge.ForwardTargets;
+                    datareader.Dispose();
                 }
 
                 datareader = new OutGaugeDataReader(value);
