@@ -62,6 +62,10 @@ namespace SimHub.Plugins.DataPlugins.DataCore
 
             foreach (var name in Events)
                 pluginManager.AddEvent<DataCorePlugin>(name);
+            // The game's own actions (e.g. a session restart) become actions of the program.
+            if (game is IGameActionsProvider provider)
+                foreach (var gameAction in provider.GetGameActions())
+                    pluginManager.AddAction<DataCorePlugin>(gameAction.Key, (pm, name) => gameAction.Value());
             game.GameStateChanged += (running, m) => Raise(running ? "GameStarted" : "GameStopped");
             game.NewLap += (lap, test, m) => Raise("NewLap");
             game.SessionRestart += m => Raise("SessionRestart");
