@@ -259,14 +259,14 @@ namespace ACSharedMemory
                 // A current lap time at or above 214748300 is treated as invalid, so the car
                 // counts as not on track even if the status is live or paused.
                 var inrace = (NewData.Raw.Graphics.Status == ACSharedMemory.ACC.MMFModels.AC_STATUS.AC_LIVE || NewData.Raw.Graphics.Status == ACSharedMemory.ACC.MMFModels.AC_STATUS.AC_PAUSE) && data.GameNewData.Raw.Graphics.iCurrentTime < 214748300;
-                client.SetStatus(inrace);
+                client?.SetStatus(inrace);
                 return inrace;
             }
         }
 
         private bool IsBroadcastAlive() {
             // The broadcast feed counts as alive while data arrived less than 5 seconds ago.
-            return (DateTime.Now - client.LastDataReceived).TotalSeconds < 5;
+            return client != null && (DateTime.Now - client.LastDataReceived).TotalSeconds < 5;
         }
 
         protected override int GD_ABSActive()
@@ -771,13 +771,13 @@ namespace ACSharedMemory
         protected override bool IsGamePaused()
         {
             if (SpectatorMode) {
-                client.AutoConnect();
+                client?.AutoConnect();
                 return false;
             } else {
                 var paused = NewData.Raw.Graphics.Status == ACSharedMemory.ACC.MMFModels.AC_STATUS.AC_PAUSE;
-                client.SetStatus(!paused);
+                client?.SetStatus(!paused);
                 if (!paused)
-                    client.AutoConnect();
+                    client?.AutoConnect();
                 return paused;
             }
         }
@@ -797,7 +797,7 @@ namespace ACSharedMemory
         /// </summary>
         protected override bool IsGameRunning() {
             var res = CheckGameRunning();
-            client.SetStatus(res);
+            client?.SetStatus(res);
             return res;
         }
 

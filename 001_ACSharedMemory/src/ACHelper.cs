@@ -1,6 +1,7 @@
+using ACSharedMemory.MMFModels;
 using ACSharedMemory.Models.Car;
 using ACSharedMemory.Models.Track;
-using SimHub.Logging;
+using static SimHub.Logging;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

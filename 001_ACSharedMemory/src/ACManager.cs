@@ -11,7 +11,6 @@ using IniParser.Model;
 using ACSharedMemory.MMFModels;
 using ACSharedMemory.Models.Car;
 using ACSharedMemory.Models.Track;
-using ACSharedMemory.Models.Setup;
 using ACSharedMemory.Reader;
 
 using SimHub;
@@ -546,7 +545,7 @@ namespace ACSharedMemory
                 //get track from staticinfo
                 if (currentTrack == null ||
                     currentTrack.AsReportedTrackCode != RawData.StaticInfo.Track ||
-                    (currentTrack.AsReportedTrackConfig ?? "") != (currentTrack.TrackConfig ?? ""))
+                    (currentTrack.AsReportedTrackConfig ?? "") != (RawData.StaticInfo.TrackConfiguration ?? ""))
                 {
                     if (!String.IsNullOrWhiteSpace(RawData.StaticInfo.Track))
                     {
@@ -605,6 +604,8 @@ namespace ACSharedMemory
             }
         }
 
+        Process exitWatched;
+
         private bool CheckGameRunning()
         {
             string acpath = ACHelper.GetAsettoCorsaPath();
@@ -612,9 +613,12 @@ namespace ACSharedMemory
             // running. Callers then clear the cached car and track.
             if (acpath == null || !datareader.IsRunning)
                 return false;
-            // Attaches a new handler on every call, so the same process gathers one handler per
-            // check. Each handler only clears the cached car and track when the game exits.
-            ACHelper.lastprocess.Exited += delegate { currentCar = null; currentTrack = null; };
+            // One handler per game process; it clears the cached car and track when the game exits.
+            if (exitWatched != ACHelper.lastprocess)
+            {
+                exitWatched = ACHelper.lastprocess;
+                exitWatched.Exited += delegate { currentCar = null; currentTrack = null; };
+            }
             data.GamePath = acpath;
             return true;
         }

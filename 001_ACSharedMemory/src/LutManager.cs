@@ -1,5 +1,5 @@
 using AcTools.AcdFile;
-using SimHub.Logging;
+using static SimHub.Logging;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,0 +1,10 @@
+namespace ACSharedMemory.MMFModels
+{
+    public enum AC_STATUS
+    {
+        AC_OFF,
+        AC_REPLAY,
+        AC_LIVE,
+        AC_PAUSE
+    }
+}

@@ -1,0 +1,7 @@
+// Stands in for the AcTools archive factory (see Acd.cs); it holds nothing.
+namespace AcTools.AcdFile
+{
+    public class AcdFactory
+    {
+    }
+}
