@@ -2,7 +2,6 @@ using GameReaderCommon;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using SimHub.Plugins;
-using SimHub.Plugins.OutputPlugins.AssettoCorsa;
 using System;
 using System.ComponentModel;
 using System.Data;
@@ -19,8 +18,6 @@ using WoteverCommon.Extensions;
 using SimHubWPF.Properties;
 using WelraLix;
 using SimHub.Plugins.Styles;
-using SimHub.Plugins.OutputPlugins.GraphicalDash.SpotifyWebAPI.Layouter.Widgets;
-using Microsoft.DotNet.PlatformAbstractions;
 
 namespace SimHubWPF
 {

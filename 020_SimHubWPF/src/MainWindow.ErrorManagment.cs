@@ -3,7 +3,6 @@ using GameReaderCommon;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using SimHub.Plugins;
-using SimHub.Plugins.OutputPlugins.AssettoCorsa;
 using System;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;

@@ -9,7 +9,6 @@ using SimHub.Plugins;
 using SimHub.Plugins.DataPlugins;
 using SimHub.Plugins.DataPlugins.DataCore;
 using SimHub.Plugins.DataPlugins.PersistantTracker;
-using SimHub.Plugins.OutputPlugins.Dash.WPFUI;
 using SimHub.Plugins.Styles;
 using SimHub.Plugins.UI.Scaling;
 using SimHubWPF.Controls;
@@ -33,6 +32,7 @@ using System.Windows.Threading;
 using WinForms = System.Windows.Forms;
 using WoteverCommon;
 using WelraLix;
+using Logging = SimHub.Logging;
 
 namespace SimHubWPF
 {
@@ -1689,7 +1689,7 @@ namespace SimHubWPF
         {
             HamburgerMenuControl.SelectedIndex = 3;
             HamburgerMenuControl.Content = HamburgerMenuControl.SelectedItem;
-            ((HamburgerMenuControl.SelectedItem as SettingsControlWPF)).ShowHardwareTab();
+            ((HamburgerMenuControl.SelectedItem as HamburgerMenuGlyphItemMaterial).Tag as SettingsControlWPF).ShowHardwareTab();
         }
 
         private void miAlwaysOnTop_CLick(object sender, RoutedEventArgs e)

@@ -184,7 +184,7 @@ namespace SimHubWPF
 
         /// <summary>
         /// This is derived from LocalSpeedUnit. Setting true stores Mph and setting false stores
-        /// Kph, so any other unit reads as false.
+        /// Kmh, so any other unit reads as false.
         /// </summary>
         public bool UseMphAsLocal
         {
@@ -192,7 +192,7 @@ namespace SimHubWPF
             set
             {
                 if (UseMphAsLocal == value) return;
-                LocalSpeedUnit = value ? LocalSpeedUnit.Mph : LocalSpeedUnit.Kph;
+                LocalSpeedUnit = value ? LocalSpeedUnit.Mph : LocalSpeedUnit.Kmh;
                 RaiseOnPropertyChanged(nameof(UseMphAsLocal));
             }
         }

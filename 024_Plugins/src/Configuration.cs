@@ -1,9 +1,11 @@
 using GameReaderCommon;
+using MahApps.Metro.SimpleChildWindow;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -29,6 +31,26 @@ namespace SimHub.Plugins
         public static Func<int> GetSoundVolume { get; set; }
 
         public static Action<int> SetSoundVolume { get; set; }
+
+        /// <summary>
+        /// Set by the window: shows a child window over its content.
+        /// </summary>
+        public static Action<ChildWindow> ShowChildWindow { get => ChildWindows.Show; set => ChildWindows.Show = value; }
+
+        // A field of a WPF type is kept out of this class, so that it loads where WPF is absent (Mono).
+        static class ChildWindows
+        {
+            internal static Action<ChildWindow> Show;
+        }
+
+        /// <summary>
+        /// Shows a child window over the window's content; closing is called when it closes.
+        /// </summary>
+        public static void ShowChildWindowDialog(ChildWindow window, Action<CancelEventArgs> closing)
+        {
+            window.Closing += (s, e) => closing(e);
+            ShowChildWindow(window);
+        }
 
         public static void SaveSettings()
         {
