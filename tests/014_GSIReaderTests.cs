@@ -5,10 +5,19 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using CSGSI.Nodes;
+using Google.FlatBuffers;
 using GSIReader.FarmingSimulator;
 using GSIReader.Fernbus;
+using GSIReader.ForzaMotorsport7;
+using GSIReader.Furidashi;
+using GSIReader.MotoGP18;
+using GSIReader.MySummerCar;
+using KartKraft;
 using SimHub.Plugins;
 using Xunit;
 
@@ -21,6 +30,164 @@ public class GSIReaderTests
     }
 
     static bool Until(PluginManager plugins, string property, object value) => SpinWait.SpinUntil(() => Equals(plugins.GetPropertyValue("DataCorePlugin." + property), value), 10000);
+
+    static bool Near(PluginManager plugins, string property, double value) => SpinWait.SpinUntil(() => plugins.GetPropertyValue("DataCorePlugin." + property) is double d && Math.Abs(d - value) < 1e-3, 10000);
+
+    static void Send(int port, byte[] datagram)
+    {
+        using (var client = new UdpClient())
+            client.Send(datagram, datagram.Length, "127.0.0.1", port);
+    }
+
+    static byte[] Bytes<T>(T packet) where T : struct
+    {
+        var bytes = new byte[Marshal.SizeOf(typeof(T))];
+        var handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+        Marshal.StructureToPtr(packet, handle.AddrOfPinnedObject(), false);
+        handle.Free();
+        return bytes;
+    }
+
+    /// <summary>
+    /// Switches to the game with its reader on a free loopback port, sends the datagram there and
+    /// runs the checks; a game with a fixed port (port 0 here) gets the datagram on that port.
+    /// </summary>
+    static void WithDatagram(string code, byte[] datagram, Action<PluginManager> check, int fixedPort = 0)
+    {
+        var port = fixedPort;
+        if (port == 0)
+            using (var free = new UdpClient(0))
+                port = ((IPEndPoint)free.Client.LocalEndPoint).Port;
+        var plugins = GameSwitch.To(code, udpPort: fixedPort == 0 ? port : 0);
+        try
+        {
+            Send(port, datagram);
+            check(plugins);
+        }
+        finally
+        {
+            GameSwitch.Stop(plugins);
+        }
+    }
+
+    [Fact]
+    public void ForzaPacketGivesDashAndMotion()
+    {
+        var packet = new FH4Packet
+        {
+            Common = new ForzaPacket { IsRaceOn = 1, CurrentEngineRpm = 6500, Pitch = (float)(Math.PI / 18) },
+            Dash = new Dash { Speed = 50, Gear = 11, Torque = 420, TireTempFrontLeft = 212 }
+        };
+        WithDatagram("FH4", Bytes(packet), plugins =>
+        {
+            Assert.True(Near(plugins, "GameData.SpeedKmh", 180));
+            Assert.True(Until(plugins, "GameData.Gear", "N"));
+            Assert.True(Until(plugins, "GameData.EngineTorque", 420d));
+            Assert.True(Near(plugins, "GameData.TyreTemperatureFrontLeft", 100));
+            Assert.True(Near(plugins, "GameData.OrientationPitch", -10));
+        });
+    }
+
+    [Fact]
+    public void FuridashiPacketGivesSpeedAndGear()
+    {
+        var packet = new FuridashiPacket_GameData_B { speed = 80, RPM = 3000, gear = -1 };
+        WithDatagram("Furidashi", Bytes(packet), plugins =>
+        {
+            Assert.True(Until(plugins, "GameData.SpeedKmh", 80d));
+            Assert.True(Until(plugins, "GameData.Gear", "R"));
+            Assert.True(Until(plugins, "GameData.Rpms", 3000d));
+        });
+    }
+
+    /// <summary>
+    /// A frame as the game builds it: wheels (front left, front right, rear left, rear right),
+    /// motion and dash tables under the root frame.
+    /// </summary>
+    static byte[] KartKraftFrame()
+    {
+        var b = new FlatBufferBuilder(256);
+        var wheels = new[] { Surface.Asphalt, Surface.Asphalt, Surface.Kerb, Surface.Grass }.Select(surface =>
+        {
+            b.StartTable(2);
+            b.AddByte(0, (byte)surface, 0);
+            return b.EndTable();
+        }).ToArray();
+        b.StartVector(4, wheels.Length, 4);
+        for (int i = wheels.Length - 1; i >= 0; i--)
+            b.AddOffset(wheels[i]);
+        var wheelsVector = b.EndVector().Value;
+        b.StartTable(17);
+        b.AddFloat(0, 2.5f, 0);
+        b.AddOffset(13, wheelsVector, 0);
+        var motion = b.EndTable();
+        b.StartTable(11);
+        b.AddFloat(0, 10, 0);
+        b.AddInt(5, -1, 0);
+        b.AddInt(10, 3, 0);
+        var dash = b.EndTable();
+        b.StartTable(5);
+        b.AddFloat(0, 12.5f, 0);
+        b.AddOffset(1, motion, 0);
+        b.AddOffset(2, dash, 0);
+        b.Finish(b.EndTable());
+        return b.SizedByteArray();
+    }
+
+    [Fact]
+    public void KartKraftFrameGivesDashMotionAndSurfaceRumble()
+    {
+        WithDatagram("KartKraft", KartKraftFrame(), plugins =>
+        {
+            Assert.True(Near(plugins, "GameData.SpeedKmh", 36));
+            Assert.True(Until(plugins, "GameData.Gear", "R"));
+            Assert.True(Until(plugins, "GameData.CompletedLaps", 3));
+            Assert.True(Until(plugins, "GameData.OrientationPitch", 2.5));
+            Assert.True(SpinWait.SpinUntil(() => plugins.GameManager.GameData.NewData?.FeedbackData is var f && f?.RearLeftWheelRumble == 1 && f.FrontLeftWheelRumble == 0, 5000));
+        });
+    }
+
+    [Fact]
+    public void MotoGP18PacketGivesOrientationRearBrakesAndLaps()
+    {
+        var half = Math.PI / 12;
+        var packet = new MotoGP18Packet { Track = "Mugello", Model = "M1", Speed = 50, BrakeTempF = 500, BrakeTempR = 300, CompletedLaps = 4, R1 = (float)Math.Cos(half), R3 = (float)Math.Sin(half) };
+        WithDatagram("MotoGP18", Bytes(packet), plugins =>
+        {
+            Assert.True(Near(plugins, "GameData.SpeedKmh", 180));
+            Assert.True(Near(plugins, "GameData.OrientationYaw", -30));
+            Assert.True(Until(plugins, "GameData.BrakeTemperatureRearLeft", 300d));
+            Assert.True(Until(plugins, "GameData.CompletedLaps", 4));
+            Assert.True(Until(plugins, "GameData.TrackLength", 5245d));
+        });
+    }
+
+    [Fact]
+    public void MySummerCarPacketFromTheGamesModIsRead()
+    {
+        using (var stream = new MemoryStream())
+        {
+            new BinaryFormatter().Serialize(stream, new DataPacket { SpeedKMH = 72, RPM = 2500, GUIgear = "3", PlayerName = "Teimo" });
+            WithDatagram("MySummerCar", stream.ToArray(), plugins =>
+            {
+                Assert.True(Until(plugins, "GameData.SpeedKmh", 72d));
+                Assert.True(Until(plugins, "GameData.Gear", "3"));
+                Assert.True(Until(plugins, "GameRawData.PlayerName", "Teimo"));
+            }, 18888);
+        }
+    }
+
+    [Fact]
+    public void TrainSimulatorBridgeJsonIsRead()
+    {
+        var json = "{'LocoEngineName':'Class 66','SpeedometerKMH':0,'SpeedometerMPH':50,'RPM':900,'RPM_max':1000,'FuelLevel':3000,'FuelLevel_max':6000}";
+        WithDatagram("TrainSimulator", Encoding.UTF8.GetBytes(json), plugins =>
+        {
+            Assert.True(Near(plugins, "GameData.SpeedKmh", 80.4672));
+            Assert.True(Until(plugins, "GameData.MaxFuel", 6000d));
+            Assert.True(Until(plugins, "GameRawData.LocoEngineName", "Class 66"));
+        }, 11081);
+    }
 
     [Fact]
     public void CSGOGameStatePostedToTheListenerGivesRoundKillsAmmoAndBomb()

@@ -1,4 +1,5 @@
 using GameReaderCommon;
+using Feedback = GameReaderCommon.Feedback;
 using GSIReader.UDP;
 using System;
 using System.Linq;
@@ -130,7 +131,7 @@ namespace GSIReader.ForzaMotorsport7 {
                     {
                         fm7App.LoopUtil = true;
                         if (!ElevatedRightsManager.IsElevated())
-                            MessageBox.Show("Please restart Simhub as administrator to configure required network authorizations for Forza Motorsport 7");
+                            AskForRestart();
                         else
                             loopbackUtils.SaveLoopbackState();
                     }   
@@ -140,6 +141,11 @@ namespace GSIReader.ForzaMotorsport7 {
                 SimHub.Logging.Current.Error("An error occured while opening loopback restrictions : "+e.ToString());
             }
 
+        }
+
+        // Apart from the constructor, so that creating the manager does not need WPF.
+        static void AskForRestart() {
+            MessageBox.Show("Please restart Simhub as administrator to configure required network authorizations for Forza Motorsport 7");
         }
 
         protected override TimeSpan GD_CurrentLapTime() {
@@ -195,8 +201,8 @@ namespace GSIReader.ForzaMotorsport7 {
             return new double[] {NewData.Raw.GetDash().PositionX, NewData.Raw.GetDash().PositionY, -NewData.Raw.GetDash().PositionZ};
         }
 
-        protected override double GD_EngineZenneto() {
-            return NewData.Raw.GetDash().Zenneto;
+        protected override double GD_EngineTorque() {
+            return NewData.Raw.GetDash().Torque;
         }
 
         protected override string GD_Gear() {

@@ -1,6 +1,7 @@
 using System;
 using GSIReader.UDP;
 using GameReaderCommon;
+using Feedback = GameReaderCommon.Feedback;
 
 namespace GSIReader.Furidashi
 {

@@ -21,7 +21,7 @@ namespace GSIReader.KartCraft
         /// </summary>
         public override KartKraftData Convert(byte[] data)
         {
-            global::KartKraft.Frame message = global::KartKraft.Frame.GetRootAsFrame(new FlatBuffers.ByteBuffer(data));
+            global::KartKraft.Frame message = global::KartKraft.Frame.GetRootAsFrame(new Google.FlatBuffers.ByteBuffer(data));
             // Each section is kept only when present, so LastMotion, LastDash and LastSession hold
             // the most recent frame that carried that section.
             if (message.Motion != null)

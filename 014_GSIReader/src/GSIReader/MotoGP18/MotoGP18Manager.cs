@@ -1,6 +1,6 @@
 using GameReaderCommon;
+using Feedback = GameReaderCommon.Feedback;
 using static GameReaderCommon.GeometryUtilities;
-using GameReaderCommon.Naming;
 using GSIReader.UDP;
 using WoteverCommon.Extensions;
 using System;
@@ -96,38 +96,17 @@ namespace GSIReader.MotoGP18
 
     public override double GD_OrientationYaw()
     {
-      eulerAngle = GeometryUtilities.ToEulerAngle(NewData.Raw.R2, NewData.Raw.R3, NewData.Raw.R4, NewData.Raw.R1);
-      float qw = NewData.Raw.R1;
-      float qx = NewData.Raw.R2;
-      float qy = NewData.Raw.R3;
-      float qz = NewData.Raw.R4;
-      double attitude_x = -1 * qy * 180f / Math.PI;
-      double attitude_y = -1 * qz * 180f / Math.PI;
-      return -1 * GameReaderCommon.GeometryUtilities.SinCos2AngleRadian(qw, qx) * 180f / Math.PI;
+      return -eulerAngle.Yaw;
     }
 
     public override double GD_OrientationPitch()
     {
-      float qw = NewData.Raw.R1;
-      float qx = NewData.Raw.R2;
-      float qy = NewData.Raw.R3;
-      float qz = NewData.Raw.R4;
-      double attitude_x = -1 * qy * 180f / Math.PI;
-      double attitude_y = -1 * qz * 180f / Math.PI;
-      return -1 * -attitude_x;
+      return -eulerAngle.Pitch;
     }
 
-    [NotAvailable]
     public override double GD_OrientationRoll()
     {
-      float qw = NewData.Raw.R1;
-      float qx = NewData.Raw.R2;
-      float qy = NewData.Raw.R3;
-      float qz = NewData.Raw.R4;
-      double attitude_x = -1 * qy * 180f / Math.PI;
-      double attitude_y = -1 * qz * 180f / Math.PI;
-      double attitude_z = -1 * GameReaderCommon.GeometryUtilities.SinCos2AngleRadian(qw, qx) * 180f / Math.PI;
-      return 0;
+      return eulerAngle.Roll;
     }
 
 
@@ -205,6 +184,7 @@ namespace GSIReader.MotoGP18
     }
     protected override void PreParseData()
     {
+      eulerAngle = ToEulerAngle(NewData.Raw.R2, NewData.Raw.R3, NewData.Raw.R4, NewData.Raw.R1);
     }
 
     [NotAvailable]
@@ -262,12 +242,12 @@ namespace GSIReader.MotoGP18
 
     protected override double GD_BrakeTemperatureRearLeft()
     {
-      return NewData.Raw.BrakeTempF;
+      return NewData.Raw.BrakeTempR;
     }
 
     protected override double GD_BrakeTemperatureRearRight()
     {
-      return NewData.Raw.BrakeTempF;
+      return NewData.Raw.BrakeTempR;
     }
 
     protected override double[] GD_CarCoordinates()
@@ -317,8 +297,8 @@ namespace GSIReader.MotoGP18
 
     protected override int GD_CompletedLaps()
     {
-      if (data.NewData.CompletedLaps != 255)
-        return data.NewData.CompletedLaps;
+      if (NewData.Raw.CompletedLaps != 255)
+        return NewData.Raw.CompletedLaps;
       return 0;
     }
 

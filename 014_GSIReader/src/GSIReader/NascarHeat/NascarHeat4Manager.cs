@@ -1,6 +1,5 @@
 using GameReaderCommon;
 using GameReaderCommon.Feedback;
-using GSIReader.TwistedAsphalt;
 using GSIReader.UDP;
 using System.Diagnostics;
 using System.IO;
@@ -181,18 +180,14 @@ namespace GSIReader.NascarHeat
             return NewData.Raw.CarComponentStatus.TireStatus[1].Wear * 100;
         }
 
-        /// <summary>
-        /// The rear values read the same entries as the front, TireStatus 0 and 1, so both axles
-        /// report the front wear.
-        /// </summary>
         protected override double GD_TyreWearRearLeft()
         {
-            return NewData.Raw.CarComponentStatus.TireStatus[0].Wear * 100;
+            return NewData.Raw.CarComponentStatus.TireStatus[2].Wear * 100;
         }
 
         protected override double GD_TyreWearRearRight()
         {
-            return NewData.Raw.CarComponentStatus.TireStatus[1].Wear * 100;
+            return NewData.Raw.CarComponentStatus.TireStatus[3].Wear * 100;
         }
 
         protected override double GD_Rpms()

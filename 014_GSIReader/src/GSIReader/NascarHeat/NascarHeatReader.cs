@@ -1,5 +1,4 @@
 using GSIReader.UDP;
-using GSIReader.WMM;
 using Newtonsoft.Json;
 using System;
 using System.Windows.Threading;

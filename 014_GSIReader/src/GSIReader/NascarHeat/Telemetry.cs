@@ -15,9 +15,6 @@ namespace GSIReader.NascarHeat
 
 
         public float[] DamageAmount;
-        /// <summary>
-        /// The manager reads only indexes 0 and 1.
-        /// </summary>
         public TireStatus[] TireStatus;
     }
 
@@ -47,10 +44,6 @@ namespace GSIReader.NascarHeat
         public float Throttle;
         public bool IsPaused;
         public float FuelCapacity { get; internal set; }
-        /// <summary>
-        /// The setter is internal, so Newtonsoft.Json does not fill this from JSON by default and
-        /// it stays 0 unless set in code.
-        /// </summary>
-        public float FuelCapacityLiters { get; internal set; }
+        public float FuelCapacityLiters { get; set; }
     }
 }

@@ -1,6 +1,6 @@
 using GameReaderCommon;
 using Newtonsoft.Json;
-using SimHub.Logging;
+using static SimHub.Logging;
 using System;
 using System.Collections.Generic;
 using System.Net;

@@ -1,5 +1,6 @@
 using System;
 using GameReaderCommon;
+using Feedback = GameReaderCommon.Feedback;
 using GSIReader.KartCraft;
 
 namespace GSIReader.KartCraft.KartKraft
