@@ -1,8 +1,11 @@
 using System.Threading;
+using SimHub.Plugins;
 using Xunit;
 
 public class TelemetryExporterTests
 {
+    static bool Until(PluginManager plugins, string property, object value) => SpinWait.SpinUntil(() => Equals(plugins.GetPropertyValue("DataCorePlugin." + property), value), 5000);
+
     /// <summary>
     /// The mod, loaded and driven by its example host, sends each GUI frame to 127.0.0.1:11080,
     /// where the NASCAR Heat reader of the catalogue listens.
@@ -21,12 +24,12 @@ public class TelemetryExporterTests
                 Thread.Sleep(20);
                 return Equals(plugins.GetPropertyValue("DataCorePlugin.GameData.SpeedKmh"), 180d);
             }, 10000));
-            Assert.Equal("4", plugins.GetPropertyValue("DataCorePlugin.GameData.Gear"));
-            Assert.Equal(2, plugins.GetPropertyValue("DataCorePlugin.GameData.CompletedLaps"));
-            Assert.Equal(68d, plugins.GetPropertyValue("DataCorePlugin.GameData.MaxFuel"));
-            Assert.Equal("Daytona International Speedway", plugins.GetPropertyValue("DataCorePlugin.GameData.TrackName"));
-            Assert.True(SpinWait.SpinUntil(() => Equals(plugins.GetPropertyValue("DataCorePlugin.GameRawData.DriverName"), "Player"), 5000));
-            Assert.NotEqual(plugins.GetPropertyValue("DataCorePlugin.GameData.TyreWearFrontLeft"), plugins.GetPropertyValue("DataCorePlugin.GameData.TyreWearRearLeft"));
+            Assert.True(Until(plugins, "GameData.Gear", "4"));
+            Assert.True(Until(plugins, "GameData.CompletedLaps", 2));
+            Assert.True(Until(plugins, "GameData.MaxFuel", 68d));
+            Assert.True(Until(plugins, "GameData.TrackName", "Daytona International Speedway"));
+            Assert.True(Until(plugins, "GameRawData.DriverName", "Player"));
+            Assert.True(SpinWait.SpinUntil(() => plugins.GetPropertyValue("DataCorePlugin.GameData.TyreWearRearLeft") is double rear && rear > (double)plugins.GetPropertyValue("DataCorePlugin.GameData.TyreWearFrontLeft"), 5000));
         }
         finally
         {
