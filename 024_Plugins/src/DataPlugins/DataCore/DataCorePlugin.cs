@@ -135,10 +135,11 @@ namespace SimHub.Plugins.DataPlugins.DataCore
         {
             if (member.IsDefined(typeof(ComputedAttribute), true))
                 return SupportStatus.Computed;
+            // The reader's own GD_ method counts: an override of a NotAvailable channel supplies it.
             var channel = typeof(StatusDataBase).IsAssignableFrom(member.DeclaringType)
                 ? gameType.GetMethod("GD_" + member.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 : null;
-            return member.IsDefined(typeof(NotAvailableAttribute), true) || channel?.IsDefined(typeof(NotAvailableAttribute), true) == true
+            return member.IsDefined(typeof(NotAvailableAttribute), true) || channel?.IsDefined(typeof(NotAvailableAttribute), false) == true
                 ? SupportStatus.NotSupportedInGame
                 : SupportStatus.Supported;
         }

@@ -1,0 +1,40 @@
+using System.Threading;
+using SimHub.Plugins;
+using Xunit;
+
+public class TelemetryExporterTests
+{
+    static bool Until(PluginManager plugins, string property, object value) => SpinWait.SpinUntil(() => Equals(plugins.GetPropertyValue("DataCorePlugin." + property), value), 5000);
+
+    /// <summary>
+    /// The mod, loaded and driven by its example host, sends each GUI frame to 127.0.0.1:11080,
+    /// where the NASCAR Heat reader of the catalogue listens.
+    /// </summary>
+    [Fact]
+    public void NascarHeatReaderGetsTheModsTelemetry()
+    {
+        var plugins = GameSwitch.To("NascarHeat4");
+        TelemetryHost.Program.StartRace();
+        TelemetryExporter.Loader.Load();
+        try
+        {
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                TelemetryHost.Program.Frame();
+                Thread.Sleep(20);
+                return Equals(plugins.GetPropertyValue("DataCorePlugin.GameData.SpeedKmh"), 180d);
+            }, 10000));
+            Assert.True(Until(plugins, "GameData.Gear", "4"));
+            Assert.True(Until(plugins, "GameData.CompletedLaps", 2));
+            Assert.True(Until(plugins, "GameData.MaxFuel", 68d));
+            Assert.True(Until(plugins, "GameData.TrackName", "Daytona International Speedway"));
+            Assert.True(Until(plugins, "GameRawData.DriverName", "Player"));
+            Assert.True(SpinWait.SpinUntil(() => plugins.GetPropertyValue("DataCorePlugin.GameData.TyreWearRearLeft") is double rear && rear > (double)plugins.GetPropertyValue("DataCorePlugin.GameData.TyreWearFrontLeft"), 5000));
+        }
+        finally
+        {
+            TelemetryExporter.Loader.Unload();
+            GameSwitch.Stop(plugins);
+        }
+    }
+}
