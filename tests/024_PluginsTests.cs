@@ -24,6 +24,7 @@ internal static class GameSwitch
         var manager = (IGameManager)Activator.CreateInstance(game.CurrentReader.Type);
         manager.SetGameName(game.Code);
         manager.ReplayPath = replayPath;
+        manager.DetectedInstallPath = game.DetectedInstallPath;
         if (manager is IUDPGame udp && udpPort > 0)
         {
             game.CurrentReader.CurrentUdpPort = udpPort;

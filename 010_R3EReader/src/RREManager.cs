@@ -221,8 +221,8 @@ namespace R3EReader
 
         protected override int GD_CurrentSectorIndex()
         {
-            // Sector 0 is mapped to 3, which keeps the index within 1 to 3. Sector1Time and
-            // Sector2Time test this index, so both are null only while it is 1 or less.
+            // Sector 0 is mapped to 3, which keeps the index within 1 to 3. Sector1Time is null
+            // while it is 1 or less, Sector2Time while it is 2 or less.
             return NewData.Raw.TrackSector == 0 ? 3 : NewData.Raw.TrackSector;
         }
         [NotAvailable]
@@ -273,7 +273,7 @@ namespace R3EReader
 
         protected override TimeSpan? GD_Sector1Time() => GD_CurrentSectorIndex() <= 1 ? null : (TimeSpan?)TimeSpanFromSeconds(NewData.Raw.SectorTimesCurrentSelf.Sector1, TimeSpan.Zero);
 
-        protected override TimeSpan? GD_Sector2Time()=> GD_CurrentSectorIndex() <= 1 ? null : (TimeSpan?)TimeSpanFromSeconds(NewData.Raw.SectorTimesCurrentSelf.Sector2, TimeSpan.Zero);
+        protected override TimeSpan? GD_Sector2Time()=> GD_CurrentSectorIndex() <= 2 ? null : (TimeSpan?)TimeSpanFromSeconds(NewData.Raw.SectorTimesCurrentSelf.Sector2, TimeSpan.Zero);
 
 
         protected override double GD_MaxFuel() => NewData.Raw.FuelCapacity;

@@ -9,6 +9,7 @@ using PCarsSharedMemory.Reader;
 using Newtonsoft.Json;
 using PCarsSharedMemory.Models;
 using ProjectCarsListener;
+using Feedback = GameReaderCommon.Feedback;
 
 namespace PCarsSharedMemory
 {

@@ -23,7 +23,7 @@ namespace PCarsSharedMemory.PC2UDP
         protected override NewLapTrigger NewLapTrigger => NewLapTrigger.LapDistance;
 
         [NotAvailable]
-        protected override double GD_Handbrake() => NewData.Raw.sTelemetryData.sHandBrake * 100;
+        protected override double GD_Handbrake() => NewData.Raw.sTelemetryData.sHandBrake / 255.0 * 100;
 
         [NotAvailable]
         protected override int? GD_EngineMap() => null;
@@ -227,7 +227,7 @@ namespace PCarsSharedMemory.PC2UDP
             return TimeSpan.Zero;
         }
 
-        protected override double GD_Brake() => NewData.Raw.sTelemetryData.sBrake*100;
+        protected override double GD_Brake() => NewData.Raw.sTelemetryData.sBrake / 255.0 * 100;
 
         /// <summary>
         /// The raw bias is a 0 to 1 fraction and the result is 100 minus that percentage, rounded
@@ -270,9 +270,9 @@ namespace PCarsSharedMemory.PC2UDP
             return null;
         }
 
-        protected override double GD_CarDamage1() => NewData.Raw.sTelemetryData.sEngineDamage*100; //Engine damage
+        protected override double GD_CarDamage1() => NewData.Raw.sTelemetryData.sEngineDamage / 255.0 * 100; //Engine damage
 
-        protected override double GD_CarDamage2() => NewData.Raw.sTelemetryData.sAeroDamage*100;
+        protected override double GD_CarDamage2() => NewData.Raw.sTelemetryData.sAeroDamage / 255.0 * 100;
 
         protected override double GD_CarDamage3()
         {
@@ -280,7 +280,7 @@ namespace PCarsSharedMemory.PC2UDP
         }
 
         protected override double GD_CarDamage4() //Suspension
-            => NewData.Raw.sTelemetryData.sSuspensionDamage.Select(i => (int) i).Average()*100;
+            => NewData.Raw.sTelemetryData.sSuspensionDamage.Select(i => (int) i).Average() / 255.0 * 100;
 
         [NotAvailable]
         protected override double GD_CarDamage5()
@@ -299,7 +299,7 @@ namespace PCarsSharedMemory.PC2UDP
             return null;
         }
 
-        protected override double GD_Clutch() => NewData.Raw.sTelemetryData.sClutch*100;
+        protected override double GD_Clutch() => NewData.Raw.sTelemetryData.sClutch / 255.0 * 100;
 
         protected override int GD_CompletedLaps()
         {
@@ -522,7 +522,7 @@ namespace PCarsSharedMemory.PC2UDP
             ushort playerIndex = NewData.Raw.sTimingsData.sLocalParticipantIndex;
             if (playerIndex >= 0)
             {
-                return NewData.Raw.sTimingsData.sParticipants[playerIndex].sRacePosition;
+                return NewData.Raw.sTimingsData.sParticipants[playerIndex].sRacePosition & ~0x80;
             }
 
             return 0;
@@ -559,7 +559,7 @@ namespace PCarsSharedMemory.PC2UDP
         [NotAvailable]
         protected override int GD_TCLevel() => 0;
 
-        protected override double GD_Throttle() => NewData.Raw.sTelemetryData.sThrottle*100;
+        protected override double GD_Throttle() => NewData.Raw.sTelemetryData.sThrottle / 255.0 * 100;
 
         protected override int GD_TotalLaps()
         {
@@ -647,16 +647,16 @@ namespace PCarsSharedMemory.PC2UDP
         protected override double GD_TyreTemperatureRearRightOuter() => NewData.Raw.sTelemetryData.sTyreTempRight[3];
 
         /// <summary>
-        /// Wear is a 0 to 1 fraction of tyre used, reported as the percentage remaining; e.g. 0.2
+        /// Wear is the tyre used as a byte (0 to 255), reported as the percentage remaining; e.g. 51
         /// gives 80.
         /// </summary>
-        protected override double GD_TyreWearFrontLeft() => 100 - NewData.Raw.sTelemetryData.sTyreWear[0]*100;
+        protected override double GD_TyreWearFrontLeft() => 100 - NewData.Raw.sTelemetryData.sTyreWear[0] / 255.0 * 100;
 
-        protected override double GD_TyreWearFrontRight() => 100 - NewData.Raw.sTelemetryData.sTyreWear[1]*100;
+        protected override double GD_TyreWearFrontRight() => 100 - NewData.Raw.sTelemetryData.sTyreWear[1] / 255.0 * 100;
 
-        protected override double GD_TyreWearRearLeft() => 100 - NewData.Raw.sTelemetryData.sTyreWear[2]*100;
+        protected override double GD_TyreWearRearLeft() => 100 - NewData.Raw.sTelemetryData.sTyreWear[2] / 255.0 * 100;
 
-        protected override double GD_TyreWearRearRight() => 100 - NewData.Raw.sTelemetryData.sTyreWear[3]*100;
+        protected override double GD_TyreWearRearRight() => 100 - NewData.Raw.sTelemetryData.sTyreWear[3] / 255.0 * 100;
 
         protected override double GD_WaterTemperature() => NewData.Raw.sTelemetryData.sWaterTempCelsius;
 

@@ -4,6 +4,7 @@ using System.IO.MemoryMappedFiles;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Timers;
+using GameReaderCommon;
 using PCarsSharedMemory.PC2.Enums;
 using PCarsSharedMemory.PC2.Models;
 

@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+
+namespace RREReader.QuickType
+{
+    public class Class
+    {
+        [JsonProperty("Name")]
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace PCarsSharedMemory.Enums
+{
+    public enum eGameState
+    {
+        GAME_INGAME_PLAYING = 2,
+        GAME_INGAME_PAUSED = 3,
+    }
+}

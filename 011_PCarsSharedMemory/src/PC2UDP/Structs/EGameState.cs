@@ -1,0 +1,7 @@
+namespace PCarsSharedMemory.PC2UDP.Structs
+{
+    public enum EGameState
+    {
+        Paused = 3,
+    }
+}

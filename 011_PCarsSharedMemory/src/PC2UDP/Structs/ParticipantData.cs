@@ -1,0 +1,7 @@
+namespace PCarsSharedMemory.PC2UDP.Structs
+{
+    public class ParticipantData
+    {
+        public string Name { get; set; }
+    }
+}
