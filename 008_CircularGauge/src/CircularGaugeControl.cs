@@ -865,7 +865,7 @@ namespace CircularGauge
      
             if (optimalRangeStart < 0)
             {
-                optimalRangeStartValue = (System.Math.Abs(System.Math.Abs( optimalRangeStart) * valueAngleRatio));
+                optimalRangeStartValue = ((optimalRangeStart - minvalue) * valueAngleRatio);
             }
             else
             {

@@ -625,18 +625,19 @@ namespace TemplateFiller
                         // The serialize/deserialize round trip gives a separate copy, so Group and
                         // SubGroup can be blanked below without touching the live entry.
                         var d = (TemplateEntry)(JsonConvert.DeserializeObject(JsonConvert.SerializeObject(line.entry), typeof(TemplateEntry))).JsonClone();
-                        // Group is written only on the first entry of a run. LoadSketch fills a
-                        // missing Group from the previous entry, so the saved file reloads with
-                        // the same grouping.
+                        // Group is written only on the first entry of a run, and SubGroup only where
+                        // it changes within the group. LoadSketch fills both from the previous
+                        // entry, so the saved file reloads with the same grouping.
                         if (currentEntryGroup == d.Group)
                         {
                             d.Group = null;
-                            d.SubGroup = currentEntrySubGroup;
+                            if (d.SubGroup == currentEntrySubGroup) d.SubGroup = null;
+                            else currentEntrySubGroup = d.SubGroup;
                         }
                         else
                         {
                             currentEntryGroup = d.Group;
-                            currentEntrySubGroup = null;
+                            currentEntrySubGroup = d.SubGroup;
                         }
                         sb.AppendLine(JsonConvert.SerializeObject(d));
                         line.entry.Value = value;
@@ -740,12 +741,12 @@ namespace TemplateFiller
                             // An entry without a Group inherits the previous entry's group. The
                             // current subgroup is reset whenever the group changes.
                             entry.entry.Group = entry.entry.Group ?? group;
-                            entry.entry.SubGroup = entry.entry.SubGroup ?? subGroup;
                             if (group != entry.entry.Group)
                             {
                                 group = entry.entry.Group;
                                 subGroup = null;
                             }
+                            entry.entry.SubGroup = subGroup = entry.entry.SubGroup ?? subGroup;
                         }
                     }
                     catch

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -6,6 +7,7 @@ using System.Linq;
 
 namespace TemplateFiller
 {
+    [JsonConverter(typeof(TemplateEntryConverter))]
     public class TemplateEntry : INotifyPropertyChanged
     {
         public TemplateEntry()
@@ -47,6 +49,13 @@ namespace TemplateFiller
         public string Value { get; set; }
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
         public string Condition { get; set; }
+        [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
+        public string Description { get; set; }
+        /// <summary>
+        /// Fields of the sketch JSON this class does not know, written back as they were.
+        /// </summary>
+        [JsonExtensionData]
+        IDictionary<string, JToken> otherFields;
         [JsonIgnore]
         public bool IsEnabled { get; set; }
         [JsonIgnore]

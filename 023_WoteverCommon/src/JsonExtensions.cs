@@ -13,6 +13,9 @@ namespace WoteverCommon
 
         public static T FromJson<T>(this string json) => JsonConvert.DeserializeObject<T>(json);
 
+        /// <summary>A deep copy through JSON, of the object's runtime type.</summary>
+        public static object JsonClone(this object obj) => JsonConvert.DeserializeObject(JsonConvert.SerializeObject(obj), obj.GetType());
+
         public static T FromJsonFile<T>(this string path, JsonSerializerSettings settings = null)
         {
             try

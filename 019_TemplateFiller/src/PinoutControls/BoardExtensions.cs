@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WoteverCommon.Extensions.DictionnaryExtensions;
-using WoteverCommon.MVVM.ViewModel;
 
 namespace TemplateFiller.PinoutControls
 {
@@ -19,7 +18,7 @@ namespace TemplateFiller.PinoutControls
             // throws. The first entry to claim a pin wins it.
             foreach (KeyValuePair<string, PinLabel> p in board.PinsControls.OrderBy(i=> int.Parse(i.Key)))
             {
-                IEnumerable<TemplateEntry> items = data.Where(i => i != null && i.Type.StartsWith("pin") && i.Value == p.Key && i.IsEnabled);
+                IEnumerable<TemplateEntry> items = data.Where(i => i != null && i.Type?.StartsWith("pin") == true && i.Value == p.Key && i.IsEnabled);
                 bool done = false;
                 foreach(TemplateEntry item in items)
                 {

@@ -25,6 +25,6 @@ namespace TemplateFiller.PinoutControls
                 p.Value.Usage = null;
         }
         public Dictionary<string, PinLabel> PinsControls { get; }
-        public string Code { get { return "uno"; } }
+        public string Code { get { return "leonardo"; } }
     }
 }
