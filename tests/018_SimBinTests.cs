@@ -1,7 +1,12 @@
 using System;
+using System.IO;
+using System.Linq;
+using GameReaderCommon;
 using SimBin;
+using SimHub.Plugins;
 using Xunit;
 
+[Collection("$rFactor$")]
 public class SimBinTests
 {
     [Fact]
@@ -20,6 +25,49 @@ public class SimBinTests
             Assert.Equal(3, d.CurrentLap);
             Assert.Equal(TimeSpan.FromSeconds(95.5), d.BestLapTime);
             Assert.Equal(TimeSpan.Zero, d.LastLapTime);
+        }
+    }
+
+    [Fact]
+    public void GTR2ThroughTheRFactor1Reader()
+    {
+        RFactorMap.Write(40);
+        var plugins = GameSwitch.To("GTR2");
+        try
+        {
+            Assert.IsType<SIMBINGTR2Manager>(plugins.GameManager);
+            Assert.True(Shown.All(plugins, ("GameData.SpeedKmh", 144d), ("GameData.Gear", "3"), ("GameData.TrackName", "Interlagos"), ("GameData.PlayerName", "Jane")));
+        }
+        finally
+        {
+            GameSwitch.Stop(plugins);
+        }
+    }
+
+    [Fact]
+    public void GTR2LegacySetupTurnsOnSharedMemoryInEveryProfile()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "gtr2-" + Guid.NewGuid());
+        var game = Configuration.Games.Single(i => i.Code == "GTR2");
+        try
+        {
+            foreach (var name in new[] { "Jane", "John" })
+            {
+                Directory.CreateDirectory(Path.Combine(folder, "UserData", name));
+                File.WriteAllText(Path.Combine(folder, "UserData", name, name + ".PLR"), "Write Shared Memory=\"" + (name == "Jane" ? 1 : 0) + "\"\n");
+            }
+            game.DetectedInstallPath = folder;
+            var install = game.Readers.Single(i => i.SubCode == "Legacy").GetInstallManager();
+            Assert.IsType<GTR2InstallManager>(install);
+            Assert.Equal(GameInstallStatus.RequiresConfiguration, install.GetInstallStatus());
+            Assert.True(install.ConfigureGame());
+            Assert.Equal(GameInstallStatus.ReadyToRun, install.GetInstallStatus());
+            Assert.Equal("Write Shared Memory=\"1\"\n", File.ReadAllText(Path.Combine(folder, "UserData", "John", "John.PLR")));
+        }
+        finally
+        {
+            game.DetectedInstallPath = null;
+            Directory.Delete(folder, true);
         }
     }
 }

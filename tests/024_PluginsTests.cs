@@ -172,7 +172,7 @@ public class PluginsTests
     public void CatalogueKeepsTheReadersInTheBuildWithTheirInstallManagersAndForwards()
     {
         var gtr2 = Configuration.Games.Single(i => i.Code == "GTR2");
-        Assert.Equal(typeof(SIMBINGTR2ManagerLegacy), Assert.Single(gtr2.Readers).Type);
+        Assert.Equal(new[] { typeof(SIMBINGTR2Manager), typeof(SIMBINGTR2ManagerLegacy) }, gtr2.Readers.Select(i => i.Type));
         Assert.IsType<BMWM3InstallManager>(Configuration.Games.Single(i => i.Code == "BMWM3Challenge").CurrentReader.GetInstallManager());
         var reader = Configuration.Games.Single(i => i.Code == "Trackmania").CurrentReader;
         Assert.Null(reader.GetInstallManager());

@@ -129,7 +129,7 @@ namespace GameReaderCommon
 		public Int32 CompletedLaps { get; internal set; }// 0...n
 
 		public Int32 CurrentLap { get; internal set; }
-		public TimeSpan CurrentLapTime { get; internal set; }
+		public TimeSpan CurrentLapTime { get; set; }
 
 		/// <summary>
 		/// Current sector [0,1,2]

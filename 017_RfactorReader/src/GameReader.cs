@@ -239,7 +239,7 @@ namespace RfactorReader
         protected override int GD_PitLimiterOn() { return GD_IsInPit(); }
         protected override int GD_Position() { return NewData.Raw.CurrentPlayer.place; }
 
-        protected override double GD_RoadTemperature() { return NewData.Raw.Data.ambientTemp; }
+        protected override double GD_RoadTemperature() { return NewData.Raw.Data.trackTemp; }
         protected override double GD_Rpms() { return NewData.Raw.Data.engineRPM; }
 
         protected override TimeSpan GD_SessionTimeLeft()

@@ -19,9 +19,8 @@ namespace RfactorReader
     public class RF2Manager : GameManagerBase<RF2.WrapV2, RF2SharedMemoryReader>
     {
 
-        public RF2Manager(string gamecode) : base()
+        public RF2Manager(string gamecode) : this()
         {
-            datareader = new RF2SharedMemoryReader();
         }
         public RF2Manager() : base()
         {

@@ -1,6 +1,4 @@
 using GameReaderCommon;
-using WoteverCommon.rFactor2shmMM;
-using WoteverCommon.rFactor2shmMM.shmData;
 using WoteverCommon;
 using GameReaderCommon.Feedback;
 

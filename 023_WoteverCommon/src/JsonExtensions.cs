@@ -31,6 +31,17 @@ namespace WoteverCommon
 
         public static void ToJsonFile(this object obj, string path, JsonSerializerSettings settings) => WriteJson(path, JsonConvert.SerializeObject(obj, Formatting.Indented, settings));
 
+        /// <summary>
+        /// Writes a temporary file first and then puts it in place, so the file is never left half
+        /// written.
+        /// </summary>
+        public static void ToSecureJsonFile(object obj, string path, bool indented)
+        {
+            obj.ToJsonFile(path + ".tmp", indented);
+            File.Delete(path);
+            File.Move(path + ".tmp", path);
+        }
+
         private static void WriteJson(string path, string json)
         {
             var folder = Path.GetDirectoryName(Path.GetFullPath(path));

@@ -66,7 +66,7 @@ namespace IRacingReader
             if (meters.EndsWith(" km") == true)
             {
                 double d = 0;
-                if (double.TryParse(meters.Replace(" km", ""), out d) == true)
+                if (double.TryParse(meters.Replace(" km", ""), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d) == true)
                     return d * 1000;
             }
 

@@ -16,5 +16,10 @@ namespace WoteverCommon.Extensions
             lock (dictionary)
                 return dictionary.TryGetValue(key, out var value) ? value : (dictionary[key] = factory());
         }
+
+        public static TValue GetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue)
+        {
+            return dictionary.TryGetValue(key, out var value) ? value : defaultValue;
+        }
     }
 }

@@ -11,6 +11,13 @@ namespace WoteverCommon.Extensions
             return clamp ? (offset < 0 ? 0 : offset > 1 ? 1 : offset) : offset;
         }
 
+        public static bool In(this double value, params double[] values) => System.Array.IndexOf(values, value) >= 0;
+
+        /// <summary>
+        /// Bounds included.
+        /// </summary>
+        public static bool Between(this double value, double min, double max) => value >= min && value <= max;
+
         public static float Clamp(this float value, float min, float max) => value < min ? min : value > max ? max : value;
     }
 }

@@ -1,0 +1,10 @@
+namespace RfactorReader.AMS
+{
+    public enum AMSWheel
+    {
+        FrontLeft,
+        FrontRight,
+        RearLeft,
+        RearRight
+    }
+}
