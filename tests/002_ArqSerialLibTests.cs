@@ -25,4 +25,28 @@ public class ArqSerialLibTests
         Assert.Equal(new byte[] { 1, 1, 0, 1, 0x40, CRC8.ComputeChecksum(0, 1, 0x40) }, frames[1]);
         Assert.NotEqual(frames[0][7], CRC8.ComputeChecksum(255, 3, 0x10, 0x21, 0x30));
     }
+
+    [Fact]
+    public void DatagramTheDeviceNacksForItsCrcIsSentAgain()
+    {
+        using (var device = new DashDevice("E5F6", listed: false) { CorruptNextDatagram = true })
+        {
+            var arq = new ArqSerial(device.PortName, 115200);
+            var nacks = 0;
+            arq.NACQArrived += (id, reason, infos) => nacks++;
+            arq.Open();
+            try
+            {
+                arq.Write(3, (byte)'J');
+                Assert.Equal(8, arq.ReadByte());
+                Assert.Equal((1, 1L), (nacks, arq.FailedDatagramsCount));
+                Assert.True(arq.ReemitedDatagramsCount >= 1);
+                Assert.Equal(new byte[] { 3, (byte)'J' }, device.Received);
+            }
+            finally
+            {
+                arq.Close();
+            }
+        }
+    }
 }

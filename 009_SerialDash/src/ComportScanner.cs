@@ -296,7 +296,7 @@ namespace SerialDash
                         device.PortName = serialConnection.PortName;
 
                         // Models below 'f' skip all queries and are neither announced through
-                        // DeviceDetected nor offered to controllers.
+                        // DeviceDetected nor offered to controllers: their port is closed.
                         if (device.ConnectedModel >= 'f')
                         {
                             Logging.Current.Debug(String.Format("{0} : Get features", port));
@@ -501,11 +501,15 @@ namespace SerialDash
                                     serialConnection.WriteTimeout =  500;
                                     serialConnection.ReadTimeout = 1500;
                                     scanStatus.SetStatus("Connected");
+                                    Logging.Current.InfoFormat("Connected to device on {0} named {1}", port, device.DeviceName);
                                 }
                         
                         }
-
-                        Logging.Current.InfoFormat("Connected to device on {0} named {1}", port, device.DeviceName);
+                        else
+                        {
+                            scanStatus.SetStatus("Unrecognised, Invalid version");
+                            serialConnection.Close();
+                        }
                     }
                     else
                     {

@@ -1687,7 +1687,8 @@ namespace SimHubWPF
 
         public void ShowArduinoSetup()
         {
-            HamburgerMenuControl.SelectedIndex = 3;
+            HamburgerMenuControl.SelectedItem = HamburgerMenuControl.ItemsSource.OfType<HamburgerMenuGlyphItemMaterial>()
+                .First(i => i.MenuName == typeof(SimHub.Plugins.OutputPlugins.Dash.ArduinoPlugin).FullName.Replace(".", "_"));
             HamburgerMenuControl.Content = HamburgerMenuControl.SelectedItem;
             ((HamburgerMenuControl.SelectedItem as HamburgerMenuGlyphItemMaterial).Tag as SettingsControlWPF).ShowHardwareTab();
         }
