@@ -12,6 +12,10 @@ using Trackmania;
 using Trackmania.MMF;
 using Xunit;
 
+// The program runs one game and one plugin manager at a time; so do the tests (they share the
+// PluginsData files and the games' fixed local ports).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// Switches to a game as MainWindow.ChangeGame does: catalogue entry, reader, UDP port and forwards
 /// (when the reader listens and a port is given), plugin manager, Start, and its ToggleRecord action.
