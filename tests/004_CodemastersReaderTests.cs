@@ -35,8 +35,7 @@ public class CodemastersReaderTests
     /// </summary>
     static PluginManager Receive(string code, int floats, Dictionary<int, float> values)
     {
-        int port;
-        using (var probe = new UdpClient(0)) port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+        var port = Loopback.FreePort();
         var plugins = GameSwitch.To(code, Replays, port);
         var data = new float[floats];
         foreach (var value in values) data[value.Key] = value.Value;

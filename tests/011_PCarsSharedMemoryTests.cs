@@ -30,19 +30,6 @@ public class PCarsSharedMemoryTests
 
     static byte[] Name(string name) => Encoding.UTF8.GetBytes(name.PadRight(64, '\0'));
 
-    static int FreePort()
-    {
-        using (var udp = new UdpClient(0))
-            return ((IPEndPoint)udp.Client.LocalEndPoint).Port;
-    }
-
-    static void Send(int port, params byte[][] packets)
-    {
-        using (var udp = new UdpClient())
-            foreach (var packet in packets)
-                udp.Send(packet, packet.Length, new IPEndPoint(IPAddress.Loopback, port));
-    }
-
     static object Get(PluginManager plugins, string name) => plugins.GetPropertyValue("DataCorePlugin.GameData." + name);
 
     [Fact]
@@ -52,7 +39,7 @@ public class PCarsSharedMemoryTests
         s.mGameState = 2; s.mSpeed = 50; s.mGear = 3; s.mNumParticipants = 1; s.mTrackLength = 1000;
         s.mParticipantData[0] = new PCarsSharedMemory.Models.pCarsAPIParticipantStruct { mIsActive = true, mName = "Player", mRacePosition = 2, mCurrentLap = 3, mWorldPosition = new float[3] };
         GameMaps.Write("$pcars$", s);
-        var port = FreePort();
+        var port = Loopback.FreePort();
         var plugins = GameSwitch.To("PCars", Replays, port);
         try
         {
@@ -63,7 +50,7 @@ public class PCarsSharedMemoryTests
             names.sPacketType = 1; names.sName[0].sValue = Name("Player"); names.sFastestLapTime[0] = 95.5f;
             // Packets that come before the game runs are dropped.
             Assert.True(SpinWait.SpinUntil(() => Equals(Get(plugins, "Gear"), "3"), 5000));
-            Send(port, Bytes(telemetry), Bytes(names));
+            Loopback.Send(port, Bytes(telemetry), Bytes(names));
             Assert.True(SpinWait.SpinUntil(() => Get(plugins, "Opponents") is List<Opponent> o && o.Count == 1 && o[0].BestLapTime > TimeSpan.Zero, 5000));
             Assert.Equal(180, (double)Get(plugins, "SpeedKmh"), 2);
             Assert.Equal("3", Get(plugins, "Gear"));
@@ -112,7 +99,7 @@ public class PCarsSharedMemoryTests
         {
             game.CurrentReader = game.Readers.Single(i => i.SubCode == "UDP");
             game.CurrentReader.CurrentUdpForwardPort = ((IPEndPoint)forwarded.Client.LocalEndPoint).Port.ToString();
-            var port = FreePort();
+            var port = Loopback.FreePort();
             var plugins = GameSwitch.To("PCars2", Replays, port);
             game.CurrentReader = sharedMemory;
             try
@@ -131,7 +118,7 @@ public class PCarsSharedMemoryTests
                 for (ushort i = 0; i < 16; i++)
                     participants.sIndex[i] = vehicles.sVehicles[i].sIndex = i;
                 var packets = new[] { Bytes(telemetry), Bytes(race), Bytes(participants), Bytes(timings), Bytes(state), Bytes(vehicles) };
-                Send(port, packets);
+                Loopback.Send(port, packets);
 
                 Assert.True(SpinWait.SpinUntil(() => Get(plugins, "Opponents") is List<Opponent> o && o.Count == 1, 5000));
                 Assert.Equal(180, (double)Get(plugins, "SpeedKmh"), 2);

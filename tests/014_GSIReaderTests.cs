@@ -33,12 +33,6 @@ public class GSIReaderTests
 
     static bool Near(PluginManager plugins, string property, double value) => SpinWait.SpinUntil(() => plugins.GetPropertyValue("DataCorePlugin." + property) is double d && Math.Abs(d - value) < 1e-3, 10000);
 
-    static void Send(int port, byte[] datagram)
-    {
-        using (var client = new UdpClient())
-            client.Send(datagram, datagram.Length, "127.0.0.1", port);
-    }
-
     static byte[] Bytes<T>(T packet) where T : struct
     {
         var bytes = new byte[Marshal.SizeOf(typeof(T))];
@@ -54,14 +48,11 @@ public class GSIReaderTests
     /// </summary>
     static void WithDatagram(string code, byte[] datagram, Action<PluginManager> check, int fixedPort = 0)
     {
-        var port = fixedPort;
-        if (port == 0)
-            using (var free = new UdpClient(0))
-                port = ((IPEndPoint)free.Client.LocalEndPoint).Port;
+        var port = fixedPort == 0 ? Loopback.FreePort() : fixedPort;
         var plugins = GameSwitch.To(code, udpPort: fixedPort == 0 ? port : 0);
         try
         {
-            Send(port, datagram);
+            Loopback.Send(port, datagram);
             check(plugins);
         }
         finally

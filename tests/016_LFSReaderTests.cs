@@ -52,12 +52,6 @@ public class LFSReaderTests
             }
     }
 
-    static void Send(int port, byte[] datagram)
-    {
-        using (var udp = new UdpClient())
-            udp.Send(datagram, datagram.Length, "127.0.0.1", port);
-    }
-
     static byte[] Bytes(Action<BinaryWriter> write)
     {
         var stream = new MemoryStream();
@@ -106,8 +100,8 @@ public class LFSReaderTests
             stream.Write(sta, 0, sta.Length);
 
             var gauge = OutGauge(10, 3, 1 << 5);
-            Send(port, gauge);
-            Send(port + 1, Bytes(w =>
+            Loopback.Send(port, gauge);
+            Loopback.Send(port + 1, Bytes(w =>
             {
                 w.Write(90000u);
                 foreach (var f in new[] { 0.1f, 0.2f, 0.3f, 0f, 0.5f, 0f, 0f, 0f, 0f, 0f, 0f, 0f }) w.Write(f);
@@ -145,7 +139,7 @@ public class LFSReaderTests
         {
             var port = FreePorts();
             ((IUDPGame)plugins.GameManager).UDPPort = port;
-            Send(port, OutGauge(25, 1, 1 << 6));
+            Loopback.Send(port, OutGauge(25, 1, 1 << 6));
             Assert.True(Until(plugins, () => Equals(Value(plugins, "Rpms"), 6500d)));
             Assert.Equal(90, (double)Value(plugins, "SpeedKmh"), 3);
             Assert.Equal("N", Value(plugins, "Gear"));

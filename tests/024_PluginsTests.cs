@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using GameReaderCommon;
 using SimBin;
@@ -48,6 +50,25 @@ internal static class GameSwitch
     {
         plugins.GameManager.Stop();
         plugins.End(false);
+    }
+}
+
+/// <summary>
+/// The game's side of a UDP link on this machine.
+/// </summary>
+internal static class Loopback
+{
+    public static int FreePort()
+    {
+        using (var udp = new UdpClient(0))
+            return ((IPEndPoint)udp.Client.LocalEndPoint).Port;
+    }
+
+    public static void Send(int port, params byte[][] datagrams)
+    {
+        using (var udp = new UdpClient())
+            foreach (var datagram in datagrams)
+                udp.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Loopback, port));
     }
 }
 

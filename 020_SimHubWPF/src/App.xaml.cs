@@ -56,7 +56,7 @@ namespace SimHubWPF
             layout.ActivateOptions();
             var file = new RollingFileAppender
             {
-                File = Path.Combine("logs", "SimHub.txt"), AppendToFile = true, RollingStyle = RollingFileAppender.RollingMode.Size,
+                File = Path.Combine("logs", "log.txt"), AppendToFile = true, RollingStyle = RollingFileAppender.RollingMode.Size,
                 MaxSizeRollBackups = 5, MaximumFileSize = "10MB", StaticLogFileName = true, Layout = layout
             };
             file.ActivateOptions();
