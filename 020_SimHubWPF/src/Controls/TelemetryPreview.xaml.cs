@@ -32,6 +32,11 @@ namespace SimHubWPF.Controls
 
         private void PluginManager_SDataUpdated(ref GameData data, PluginManager manager)
         {
+            var d = data.NewData;
+            Model.ShowInterface = data.GameRunning && d != null;
+            if (d == null) return;
+            Model.Speed = d.SpeedLocal; Model.Rpms = d.Rpms; Model.Gear = d.Gear; Model.LapTime = d.CurrentLapTime.ToString(@"m\:ss\.fff");
+            Model.Clutch = d.Clutch; Model.Brake = d.Brake; Model.Throttle = d.Throttle; Model.Roll = d.OrientationRoll; Model.Pitch = d.OrientationPitch;
         }
     }
 }
