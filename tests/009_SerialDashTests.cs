@@ -33,13 +33,14 @@ internal sealed class DashDevice : IDisposable
     readonly string link;
     readonly byte[] buffer = new byte[256];
     readonly BlockingCollection<byte> payload = new BlockingCollection<byte>();
+    readonly Thread[] threads;
     int count, position, lastId = -1;
     volatile bool disposed;
 
     public DashDevice(string uniqueId, bool listed)
     {
         UniqueId = uniqueId;
-        master = posix_openpt(2 | 0x100);
+        master = posix_openpt(2 | 0x100 | 0x800);
         grantpt(master);
         unlockpt(master);
         PortName = Marshal.PtrToStringAnsi(ptsname(master));
@@ -50,8 +51,9 @@ internal sealed class DashDevice : IDisposable
             Assert.Equal(0, symlink(PortName, link));
             PortName = link;
         }
-        new Thread(ReadFrames) { IsBackground = true }.Start();
-        new Thread(RunCommands) { IsBackground = true }.Start();
+        threads = new[] { new Thread(ReadFrames) { IsBackground = true }, new Thread(RunCommands) { IsBackground = true } };
+        foreach (var thread in threads)
+            thread.Start();
     }
 
     public string PortName { get; }
@@ -69,6 +71,9 @@ internal sealed class DashDevice : IDisposable
         payload.CompleteAdding();
         if (link != null)
             File.Delete(link);
+        // The master is non-blocking, so both threads see disposed and end before its number is freed.
+        foreach (var thread in threads)
+            thread.Join(1000);
         close(master);
     }
 
@@ -124,7 +129,7 @@ internal sealed class DashDevice : IDisposable
                 }
             }
         }
-        catch (ObjectDisposedException) { }
+        catch (InvalidOperationException) { }
     }
 
     void RunCommands()
