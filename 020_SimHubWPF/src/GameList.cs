@@ -192,8 +192,18 @@ namespace SimHubWPF
 			GongSolutions.Wpf.DragDrop.DragDrop.SetIsDragSource(gamelistItemsControl, Model.IsGameEditMode);
 		}
 
+		/// <summary>
+		/// The drag source hands over the dragged game itself; it takes the place of the game it is
+		/// dropped on in SupportedGames, the saved order (shown as is in edit mode).
+		/// </summary>
 		private void ItemsControl_Drop(object sender, DragEventArgs e)
 		{
+			var dropped = e.Data.GetData(typeof(SimHub.Plugins.SupportedGameManager)) as SimHub.Plugins.SupportedGameManager;
+			var target = (e.OriginalSource as FrameworkElement)?.DataContext as SimHub.Plugins.SupportedGameManager;
+			if (dropped != null && target != null && dropped != target)
+			{
+				Model.SupportedGames.Move(Model.SupportedGames.IndexOf(dropped), Model.SupportedGames.IndexOf(target));
+			}
 		}
 
 		private void previewGameClick(object sender, MouseButtonEventArgs e)

@@ -703,6 +703,7 @@ namespace SimHubWPF
                             // returns null this throws and the switch is logged as failed.
                             settingsPanel.SetSystemInfosContent(PluginManager.GetPlugin<SystemInfosProvider>().GetWPFSettingsControl(PluginManager));
                             IsEnabled = true;
+                            EnableReplayControls();
                             // Called again here because the menu's Loaded event may have fired
                             // before plugincontrols existed; LoadDefaultTab does nothing until
                             // both are ready and runs at most once.

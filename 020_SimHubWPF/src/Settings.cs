@@ -466,15 +466,16 @@ namespace SimHubWPF
         }
 
         /// <summary>
-        /// Any change opens the record settings dialog instead of switching directly. The value
-        /// itself is not used beyond the equality check.
+        /// Setting it true opens the record settings dialog instead of switching directly. False is
+        /// ignored: a bound radio button pushes it when choosing another mode unchecks it, and that
+        /// mode's own setter leaves Record.
         /// </summary>
         public bool IsRecordMode
         {
             get => ReplayMode == ReplayModes.Record;
             set
             {
-                if (IsRecordMode == value) return;
+                if (!value || IsRecordMode) return;
                 (System.Windows.Application.Current.MainWindow as MainWindow).DisableReplayControls();
                 var m = new RecordSettings()
                 {
