@@ -86,4 +86,22 @@ public class SimHubWPFTests
             GameSwitch.Stop(plugins);
         }
     }
+
+    [Fact]
+    public void JavaScriptFormulaReadsPluginProperties()
+    {
+        Interpreter.JsEngine = new JintEngine();
+        GameMaps.Write("ManiaPlanet_Telemetry", GameMaps.Trackmania(213));
+        var plugins = GameSwitch.To("Trackmania");
+        try
+        {
+            Assert.True(SpinWait.SpinUntil(() => Equals(plugins.GetPropertyValue("DataCorePlugin.GameData.SpeedKmh"), 213d), 5000));
+            Assert.Equal(426d, new Interpreter().Evaluate("return prop('DataCorePlugin.GameData.SpeedKmh') * 2;", true));
+            Assert.Throws<ArgumentException>(() => new Interpreter().Evaluate("return prop(;", true));
+        }
+        finally
+        {
+            GameSwitch.Stop(plugins);
+        }
+    }
 }

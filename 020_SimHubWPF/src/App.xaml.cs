@@ -40,6 +40,7 @@ namespace SimHubWPF
                 ErrorManagers.ConfigureLogging();
                 SimHub.Logging.Current.Info("Starting version " + Version);
                 LicenseManager.SetKey(Settings.Default.License);
+                SimHub.Plugins.OutputPlugins.Dash.GLCDTemplating.Interpreter.JsEngine = new JintEngine();
                 var window = new MainWindow();
                 app.MainWindow = window;
                 if (Settings.Default.StartMinimized)
