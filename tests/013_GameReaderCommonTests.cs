@@ -143,6 +143,25 @@ public class GameReaderCommonTests
     }
 
     [Fact]
+    public void FuelAlertSettingsOutliveAGameSwitch()
+    {
+        File.Delete(Path.Combine("PluginsData", nameof(TrackmaniaManager), "CarSettings.json"));
+        GameMaps.Write("ManiaPlanet_Telemetry", GameMaps.Trackmania(100));
+        using (var run = new ManagerRun(typeof(TrackmaniaManager)))
+        {
+            Assert.True(run.Until(d => d.CarModel == "CarSport"));
+            run.Manager.CarManager.FuelAlertEnabled = false;
+            run.Manager.CarManager.FuelAlertLaps = 3.5;
+        }
+        using (var back = new ManagerRun(typeof(TrackmaniaManager)))
+        {
+            Assert.False(back.Manager.CarManager.FuelAlertEnabled);
+            Assert.Equal(3.5, back.Manager.CarManager.FuelAlertLaps);
+            Assert.Equal("CarSport", Assert.Single(back.Manager.CarManager.Cars).CarModel);
+        }
+    }
+
+    [Fact]
     public void ReplayFileKeepsTheTypesOfObjectMembers()
     {
         var file = Path.GetTempFileName();

@@ -39,14 +39,15 @@ namespace GameReaderCommon
         {
             FileName = fileName;
             CurrentCar = null;
-            Cars = new ObservableCollection<CarSettings>(fileName.FromJsonFile<List<CarSettings>>() ?? new List<CarSettings>());
+            var saved = fileName.FromJsonFile<CarManager>() ?? new CarManager();
+            Cars = saved.Cars; FuelAlertEnabled = saved.FuelAlertEnabled; FuelAlertLaps = saved.FuelAlertLaps;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Cars)));
         }
 
         public void Save()
         {
             if (FileName != null && Cars.Count > 0)
-                Cars.ToJsonFile(FileName);
+                new { Cars, FuelAlertEnabled, FuelAlertLaps }.ToJsonFile(FileName);
         }
 
         /// <summary>
