@@ -525,7 +525,8 @@ namespace TemplateFiller
         {
             // autodefine entries are left out because their output comes from conditions rather
             // than stored values.
-            var preset = new PresetV2 { Content = TemplateContent.Where(i => i.entry != null && i.entry.Type != "autodefine").Select(i => i.entry).ToList(), UseCustomName = cbUseCustomGamepadName.IsChecked == true, CustomPid = numPid.Value ?? 0, SerialPort = (Comport.SelectedItem as SerialPortDescription)?.SerialPortName, BoardId = (Boards.SelectedItem as ArduinoBoard)?.Id };
+            // The entries are copies, so a preset kept as a backup does not change with the form.
+            var preset = new PresetV2 { Content = TemplateContent.Where(i => i.entry != null && i.entry.Type != "autodefine").Select(i => (TemplateEntry)i.entry.JsonClone()).ToList(), UseCustomName = cbUseCustomGamepadName.IsChecked == true, CustomPid = numPid.Value ?? 0, SerialPort = (Comport.SelectedItem as SerialPortDescription)?.SerialPortName, BoardId = (Boards.SelectedItem as ArduinoBoard)?.Id };
             // The title reads like "<short date> 14:05 : Arduino UNO (ATMega328p)@COM3". The date
             // format follows the current culture.
             preset.Title = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToString("HH:mm") + " : " + (Boards.SelectedItem as ArduinoBoard).Name + (preset.SerialPort != null ? "@" + preset.SerialPort : string.Empty);
@@ -699,7 +700,7 @@ namespace TemplateFiller
                 // Value req
                 args.HasResult = true;
                 // Test if value is numeric
-                if (double.TryParse(f.entry.Value, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double va))
+                if (double.TryParse(f.entry.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double va))
                 {
                     args.Result = va;
                 }
@@ -761,6 +762,8 @@ namespace TemplateFiller
             // Entry names must be unique in the template, or ToDictionary throws here and in
             // ApplyValues.
             TemplateContentDict = TemplateContent.Where(i => i.entry != null).ToDictionary(i => i.entry.Name);
+            // The entries list gives every entry an Edit button that opens it in the property grid.
+            entriesList.Values.ItemsSource = TemplateContent.Where(i => i.entry != null).Select(i => i.entry).ToList();
 
             // Generate groups
             var groups = TemplateContent
