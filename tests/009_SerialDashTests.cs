@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using ArqSerialLib;
 using SerialDash;
+using SimHub.Plugins;
 using SimHub.Plugins.OutputPlugins.Dash;
 using WoteverCommon;
 using Xunit;
@@ -210,13 +211,20 @@ public class SerialDashTests
             {
                 var controller = devices.Settings.Single().Controller;
                 var pressed = Buttons.ButtonNone;
+                var ran = 0;
                 controller.TM1638_ButtonChanged += (c, module, buttons) => pressed = buttons;
+                plugins.AddAction<SerialDashTests>("Pressed", (p, a) => ran++);
+                plugins.Settings.InputActionMapping.Add(new InputMapping { Trigger = "ArduinoDevices.C3D4.Module1.Button3", Target = "SerialDashTests.Pressed", PressType = PressType.Long });
                 Assert.True(SpinWait.SpinUntil(() => device.Commands.ContainsKey('6'), 20000));
                 Assert.Equal("2    213", Encoding.ASCII.GetString(device.Commands['5']));
                 Assert.Equal(new byte[] { 7, 0xFF, 0 }, device.Commands['3']);
                 Assert.Equal(new byte[] { 255, 0, 0 }, device.Commands['6'].Take(3));
                 device.Buttons = (byte)Buttons.Button3;
                 Assert.True(SpinWait.SpinUntil(() => pressed == Buttons.Button3, 5000));
+                Thread.Sleep(600);
+                device.Buttons = 0;
+                Assert.True(SpinWait.SpinUntil(() => pressed == Buttons.ButtonNone, 5000));
+                Assert.Equal(1, ran);
                 device.Dispose();
                 Assert.True(SpinWait.SpinUntil(() => devices.Settings[0].ConnectedDevice == null, 5000));
             }
@@ -225,6 +233,7 @@ public class SerialDashTests
                 devices.End();
                 GameSwitch.Stop(plugins);
                 File.Delete("PluginsData\\ArduinoPlugin.json");
+                File.Delete("PluginsData\\PluginManagerSettings.json");
             }
         }
     }

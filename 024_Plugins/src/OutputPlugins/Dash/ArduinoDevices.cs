@@ -11,7 +11,8 @@ namespace SimHub.Plugins.OutputPlugins.Dash
     /// <summary>
     /// The Arduino plugin's work, without its WPF page: the configured dashboards (kept in
     /// PluginsData), one controller for each one enabled, the devices the scanner found, and on
-    /// every data update of its plugin manager the game's gear, speed and RPM sent to each dashboard.
+    /// every data update of its plugin manager the game's gear, speed and RPM sent to each dashboard
+    /// and its buttons read back as inputs.
     /// </summary>
     public class ArduinoDevices
     {
@@ -63,10 +64,34 @@ namespace SimHub.Plugins.OutputPlugins.Dash
 
         void Save() => Settings.ToJsonFile(SettingsPath);
 
-        static void Start(DashSettings settings)
+        /// <summary>
+        /// Each button of the dashboard is an input, named after the dashboard (its unique id, else
+        /// its name) and the button, e.g. "A1B2.Module1.Button3": down presses it, up releases it.
+        /// </summary>
+        void Start(DashSettings settings)
         {
-            if (!settings.disabled)
-                new SerialDashController(settings);
+            if (settings.disabled)
+                return;
+            var controller = new SerialDashController(settings);
+            var modules = new Dictionary<int, Buttons>();
+            controller.TM1638_ButtonChanged += (c, module, buttons) =>
+            {
+                modules.TryGetValue(module, out var was);
+                modules[module] = buttons;
+                foreach (var button in Enumerable.Range(0, 8).Select(i => (Buttons)(1 << i)).Where(i => (was ^ buttons).HasFlag(i)))
+                    Input(c, "Module" + (module + 1) + "." + button, buttons.HasFlag(button));
+            };
+            controller.AdditionalButtonChanged += (c, index, pressed) => Input(c, "Button" + (index + 1), pressed);
+            controller.EncoderButtonChanged += (c, index, pressed) => Input(c, "Encoder" + (index / 8 + 1) + ".Button" + (index % 8 + 1), pressed);
+        }
+
+        void Input(SerialDashController controller, string button, bool pressed)
+        {
+            var input = (string.IsNullOrEmpty(controller.Settings.deviceUniqueId) ? controller.Settings.deviceName : controller.Settings.deviceUniqueId) + "." + button;
+            if (pressed)
+                pluginManager.TriggerInputPress(input, typeof(ArduinoDevices));
+            else
+                pluginManager.TriggerInputRelease(input, typeof(ArduinoDevices));
         }
 
         void OnDeviceDetected(string name, IDashSerialPort port, DeviceDetails details)
