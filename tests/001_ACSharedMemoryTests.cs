@@ -147,13 +147,13 @@ public class ACSharedMemoryTests
         typeof(ACHelper).GetField("lastpath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, folder);
     }
 
-    static void AcPages(string car, string layout = "", float tc = 0, float abs = 0)
+    static void AcPages(string car, string layout = "", float tc = 0, float abs = 0, AC_STATUS status = AC_STATUS.AC_LIVE, float speed = 123.5f)
     {
         var physics = GameMaps.Sample<Physics>();
-        physics.SpeedKmh = 123.5f; physics.Gear = 4; physics.Rpms = 7200; physics.Fuel = 42.5f; physics.TC = tc; physics.Abs = abs;
+        physics.SpeedKmh = speed; physics.Gear = 4; physics.Rpms = 7200; physics.Fuel = 42.5f; physics.TC = tc; physics.Abs = abs;
         GameMaps.Write(@"Local\acpmf_physics", physics);
         var graphics = GameMaps.Sample<Graphics>();
-        graphics.Status = AC_STATUS.AC_LIVE; graphics.Session = AC_SESSION_TYPE.AC_RACE; graphics.Position = 2; graphics.iLastTime = 95500; graphics.iBestTime = 94250;
+        graphics.Status = status; graphics.Session = AC_SESSION_TYPE.AC_RACE; graphics.Position = 2; graphics.iLastTime = 95500; graphics.iBestTime = 94250;
         GameMaps.Write(@"Local\acpmf_graphics", graphics);
         GameMaps.Write(@"Local\acpmf_static", new StaticInfo { CarModel = car, Track = "test_track", TrackConfiguration = layout, PlayerName = "Me", MaxRpm = 8000, MaxFuel = 60 });
     }
@@ -173,10 +173,15 @@ public class ACSharedMemoryTests
     public void AcTelemetryCarAndTrackFromTheGamePages()
     {
         AcRunsFrom(GameFolder("test_car"));
-        AcPages("test_car");
+        // A replay before any live frame: no car is loaded yet, the model comes from the static page.
+        AcPages("test_car", status: AC_STATUS.AC_REPLAY, speed: 88.5f);
         var plugins = GameSwitch.To("AssettoCorsa");
         try
         {
+            Expect(plugins, "GameData.SpeedKmh", 88.5d);
+            Expect(plugins, "GameData.CarModel", "test_car");
+
+            AcPages("test_car");
             Expect(plugins, "GameData.SpeedKmh", 123.5d);
             Expect(plugins, "GameData.Gear", "3");
             Expect(plugins, "GameData.Rpms", 7200d);
@@ -191,6 +196,11 @@ public class ACSharedMemoryTests
             AcPages("test_car", "gp");
             Expect(plugins, "GameData.TrackConfig", "gp");
             Expect(plugins, "GameRawData.Track.TrackInfo.name", "Test Track GP");
+
+            // Back in the menu after the session, the car is dropped and the values still follow the pages.
+            AcPages("test_car", "gp", status: AC_STATUS.AC_OFF, speed: 99.5f);
+            Expect(plugins, "GameData.SpeedKmh", 99.5d);
+            Expect(plugins, "GameData.CarModel", "test_car");
         }
         finally
         {

@@ -162,7 +162,10 @@ public class BA63DriverTests
 
         var lmx = new FakeHid(1240, 0x32AF, 0);
         var usb = new FakeUsb();
-        Driver<PSELMXLedsDriver>(lmx).Dispose();
+        var lmxLeds = Driver<PSELMXLedsDriver>(lmx);
+        lmxLeds.Reset();
+        Assert.Equal(new[] { Report(32, new byte[] { 0, 0x40 }) }, lmx.Sent);
+        lmxLeds.Dispose();
         Driver<GForceLCDProLedsDriver>(usb).Dispose();
         Assert.True(lmx.Closed && usb.Closed);
     }

@@ -29,7 +29,9 @@ public class TelemetryExporterTests
             Assert.True(Until(plugins, "GameData.MaxFuel", 68d));
             Assert.True(Until(plugins, "GameData.TrackName", "Daytona International Speedway"));
             Assert.True(Until(plugins, "GameRawData.DriverName", "Player"));
-            Assert.True(SpinWait.SpinUntil(() => plugins.GetPropertyValue("DataCorePlugin.GameData.TyreWearRearLeft") is double rear && rear > (double)plugins.GetPropertyValue("DataCorePlugin.GameData.TyreWearFrontLeft"), 5000));
+            // The host's wear is 0.1 at the front and 0.2 at the rear.
+            Assert.True(Until(plugins, "GameData.TyreWearFrontLeft", 10d));
+            Assert.True(Until(plugins, "GameData.TyreWearRearLeft", 20d));
         }
         finally
         {

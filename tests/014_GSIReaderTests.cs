@@ -66,7 +66,7 @@ public class GSIReaderTests
     {
         var packet = new FH4Packet
         {
-            Common = new ForzaPacket { IsRaceOn = 1, CurrentEngineRpm = 6500, Pitch = (float)(Math.PI / 18) },
+            Common = new ForzaPacket { IsRaceOn = 1, CurrentEngineRpm = 6500, Pitch = (float)(Math.PI / 18), WheelRotationSpeedFrontLeft = (float)(20 * Math.PI) },
             Dash = new Dash { Speed = 50, Gear = 11, Torque = 420, TireTempFrontLeft = 212 }
         };
         WithDatagram("FH4", Bytes(packet), plugins =>
@@ -76,6 +76,8 @@ public class GSIReaderTests
             Assert.True(Until(plugins, "GameData.EngineTorque", 420d));
             Assert.True(Near(plugins, "GameData.TyreTemperatureFrontLeft", 100));
             Assert.True(Near(plugins, "GameData.OrientationPitch", -10));
+            // 20π rad/s is 10 turns a second.
+            Assert.True(SpinWait.SpinUntil(() => plugins.GameManager.GameData.NewData?.FeedbackData?.FrontLeftWheelRPS is double rps && Math.Abs(rps - 10) < 1e-3, 5000));
             // Forza supplies the torque channel its base marks NotAvailable.
             Assert.Equal(SupportStatus.Supported, plugins.GeneratedProperties["DataCorePlugin.GameData.EngineTorque"].SupportStatus);
             Assert.Equal(SupportStatus.NotSupportedInGame, plugins.GeneratedProperties["DataCorePlugin.GameData.OilPressure"].SupportStatus);

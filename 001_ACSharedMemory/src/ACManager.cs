@@ -221,7 +221,7 @@ namespace ACSharedMemory
         protected override double GD_CarDamage4() => data.GameNewData.Raw.Physics.CarDamage[3];
         protected override double GD_CarDamage5() => data.GameNewData.Raw.Physics.CarDamage[4];
 
-        protected override string GD_CarModel() => NewData.Raw.Car.Model;
+        protected override string GD_CarModel() => NewData.Raw.Car == null ? data.GameNewData.Raw.StaticInfo.CarModel : NewData.Raw.Car.Model;
 
         /// <summary>
         /// The raw clutch value is inverted, so a raw 1 reports 0 and a raw 0 reports 100.

@@ -87,8 +87,8 @@ namespace BA63Driver
                 {
                     byte[] buff = new byte[32];
 
-                    // This only fills a local buffer; nothing is sent to the device.
                     buff[1] = 0x40;
+                    this.hs.SetFeature(buff);
                 }
                 catch
                 {

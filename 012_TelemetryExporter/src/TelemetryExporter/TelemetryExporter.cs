@@ -122,7 +122,7 @@ namespace TelemetryExporter
 
         /// <summary>
         /// Fuel values are divided by 3.79, so 37.9 in the game's units becomes 10 in the Liters
-        /// fields. Wear is multiplied by 100, so 0.25 becomes 25.
+        /// fields. Wear is sent as it is, 0 to 1; the reader scales it to a percentage.
         /// </summary>
         private CarComponentStatus Convert(LCarComponentStatus lCarComponentStatus)
         {
@@ -136,8 +136,6 @@ namespace TelemetryExporter
             for (int i = 0; i < 4; i++)
             {
                 carComponentStatus.TireStatus[i] = CopyStruct<GSIReader.NascarHeat4.TireStatus>(lCarComponentStatus.tire_status[i]);
-                // Indexing the array edits the stored struct, so the scaled wear sticks.
-                carComponentStatus.TireStatus[i].Wear *= 100;
             }
 
             carComponentStatus.water_temp = lCarComponentStatus.water_temp;

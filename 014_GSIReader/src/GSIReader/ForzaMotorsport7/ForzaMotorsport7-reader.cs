@@ -90,12 +90,10 @@ namespace GSIReader.ForzaMotorsport7 {
                 @return.WheelRumble[2] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripRearLeft, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthRearLeft);
                 @return.WheelRumble[3] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripRearRight, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthRearRight);
 
-                // Written as value / 2 * pi, which C# evaluates left to right as (value / 2) * pi,
-                // not value / (2 * pi).
-                @return.WheelRPS[0] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedFrontLeft / 2 * Math.PI;
-                @return.WheelRPS[1] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedFrontRight / 2 * Math.PI;
-                @return.WheelRPS[2] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedRearLeft / 2 * Math.PI;
-                @return.WheelRPS[3] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedRearRight / 2 * Math.PI;
+                @return.WheelRPS[0] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedFrontLeft / (2 * Math.PI);
+                @return.WheelRPS[1] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedFrontRight / (2 * Math.PI);
+                @return.WheelRPS[2] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedRearLeft / (2 * Math.PI);
+                @return.WheelRPS[3] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedRearRight / (2 * Math.PI);
 
             }
             return @return;
