@@ -93,6 +93,7 @@ public class BA63DriverTests
         var ba63 = BA63Driver.BA63Driver.GetDevice();
         ba63.SetCursorPosition(2);
         ba63.Write("Lap 3 \u20ac 1:23.456 P1/20");
+        ba63.PrintChar('\u20ac');
 
         Assert.Equal(new[]
         {
@@ -100,6 +101,7 @@ public class BA63DriverTests
             Report(33, new byte[] { 2, 0, 4, 0x1b, 0x5b, 0x32, 0x4a }),
             Report(33, new byte[] { 2, 0, 6, 0x1b, 0x5b, 0x32, 0x3b, 0x31, 0x48 }),
             Report(33, new byte[] { 2, 0, 20 }, Encoding.ASCII.GetBytes("Lap 3 "), new byte[] { 0xd5 }, Encoding.ASCII.GetBytes(" 1:23.456 P1/")),
+            Report(33, new byte[] { 2, 0, 1, 0xd5 }),
         }, dev.Sent);
     }
 

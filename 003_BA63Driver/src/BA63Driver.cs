@@ -78,7 +78,7 @@ namespace BA63Driver
 
         public void PrintChar(char chr)
         {
-            SendControlSequence(device, new byte[] { (byte)chr });
+            SendControlSequence(device, Encoding.GetEncoding("cp858").GetBytes(new char[] { chr }));
         }
 
         public void Reset()
