@@ -11,25 +11,25 @@ public class WarThunderTests
 {
     /// <summary>
     /// Stand-in for the game's local web server: answers /state and /indicators with JSON, then
-    /// closes the connection.
+    /// keeps the connection open unless the request asks to close it.
     /// </summary>
     static void Serve(TcpListener server)
     {
         while (true)
         {
-            using (var client = server.AcceptTcpClient())
-            {
-                var stream = client.GetStream();
-                var request = "";
-                var buffer = new byte[1024];
-                while (!request.Contains("\r\n\r\n"))
-                    request += Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length));
-                var body = request.StartsWith("GET /state ")
-                    ? "{\"valid\": true, \"TAS, km/h\": 420, \"IAS, km/h\": 400, \"RPM 1\": 2400, \"RPM 2\": 2600}"
-                    : "{\"valid\": true, \"type\": \"spitfire_mk1\", \"throttle\": 0.8, \"oil_temperature\": 75}";
-                var response = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\n\r\n" + body);
-                stream.Write(response, 0, response.Length);
-            }
+            var client = server.AcceptTcpClient();
+            var stream = client.GetStream();
+            var request = "";
+            var buffer = new byte[1024];
+            while (!request.Contains("\r\n\r\n"))
+                request += Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length));
+            var body = request.StartsWith("GET /state ")
+                ? "{\"valid\": true, \"TAS, km/h\": 420, \"IAS, km/h\": 400, \"RPM 1\": 2400, \"RPM 2\": 2600}"
+                : "{\"valid\": true, \"type\": \"spitfire_mk1\", \"throttle\": 0.8, \"oil_temperature\": 75}";
+            var response = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\n\r\n" + body);
+            stream.Write(response, 0, response.Length);
+            if (request.Contains("\r\nConnection: close\r\n"))
+                client.Close();
         }
     }
 

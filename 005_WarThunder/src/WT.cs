@@ -171,7 +171,7 @@ namespace WarThunder
     $"GET {path} HTTP/1.1\r\n" +
     "Host: " + ip + "\r\n" +
     "Content-Length: 0\r\n" +
-    "Connection: keep-alive\r\n";
+    "Connection: close\r\n";
             socket.Connect(endPoint);
             try
             {
@@ -180,9 +180,8 @@ namespace WarThunder
                 using (NetworkStream stream = new NetworkStream(socket))
                 using (MemoryStream response = new MemoryStream())
                 {
-                    // Reads until the server closes the connection, so a server that honours
-                    // keep-alive and leaves the socket open blocks this call with no timeout. The
-                    // poll loop then stalls on that read.
+                    // Reads until the server closes the connection; the request asks the server
+                    // to close it after sending its response.
                     stream.CopyTo(response);
                     response.Position = 0;
                     string responseString = Encoding.ASCII.GetString(response.ToArray());
