@@ -170,6 +170,7 @@ namespace SerialDash
                     }
             });
 
+            DetectComPortThread.IsBackground = true;
             DetectComPortThread.Start();
         }
 
