@@ -19,10 +19,11 @@ namespace GameReaderCommon
             {
                 Func<object, object> newValueProvider = (source) =>
                 {
-                    var obj = (T)valueProvider(source);
+                    var raw = valueProvider(source);
                     // A null source value, such as a boxed null, gives false for every member.
-                    if(obj != null)
+                    if(raw != null)
                     {
+                        var obj = (T)raw;
                         if (IsFlag)
                             return obj.HasFlag((T)enumvalue);
                         else
