@@ -44,7 +44,7 @@ namespace GameReaderCommon
 		{
 			StopWatch.Start();
 
-			while (!Exit)
+			while (!Exit && loopThread == Thread.CurrentThread)
 			{
 				try
 				{
@@ -73,7 +73,7 @@ namespace GameReaderCommon
 
 						// Checked again after the sleep, so disabling during the wait stops any
 						// further callback.
-						if(!Exit)
+						if(!Exit && loopThread == Thread.CurrentThread)
 							Elapsed?.Invoke(this, null);
 					}
 
