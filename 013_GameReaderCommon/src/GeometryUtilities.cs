@@ -84,19 +84,19 @@ namespace GameReaderCommon
             double test = q.X * q.Y + q.Z * q.W;
 
             // Near the poles, Atan2 and Asin lose precision, so pitch is pinned to plus or minus
-            // 90 degrees and all rotation goes into yaw. Note that these early returns are in
-            // radians, not degrees.
+            // 90 degrees and all rotation goes into yaw. Note that these early returns are also in
+            // degrees.
             if (test > 0.4999f * unit)
             { // singularity at north pole
-                ret.Yaw = 2f * (float)Math.Atan2(q.X, q.W);
-                ret.Pitch = Math.PI / 2d;
+                ret.Yaw = RadianToDegree(2f * (float)Math.Atan2(q.X, q.W));
+                ret.Pitch = RadianToDegree(Math.PI / 2d);
                 ret.Roll = 0;
                 return ret;
             }
             if (test < -0.4999f * unit)
             { // singularity at south pole
-                ret.Yaw = -2f * (float)Math.Atan2(q.X, q.W);
-                ret.Pitch = -Math.PI / 2d;
+                ret.Yaw = RadianToDegree(-2f * (float)Math.Atan2(q.X, q.W));
+                ret.Pitch = RadianToDegree(-Math.PI / 2d);
                 ret.Roll = 0;
                 return ret;
 
