@@ -41,7 +41,14 @@ namespace GameReaderCommon
         /// </summary>
         private void OnChanged(object sender, FileSystemEventArgs e)
         {
-            LoadFile(Filename);
+            try
+            {
+                LoadFile(Filename);
+            }
+            catch (IOException)
+            {
+                // The file is still held open by the writer; a later change event reloads it.
+            }
         }
     }
 }
