@@ -31,7 +31,7 @@ namespace GameReaderCommon
             // When the file is missing, the current entries are kept rather than cleared.
             if (File.Exists(filename))
             {
-                entries.Clear();
+                var loaded = new Dictionary<string, string>();
                 foreach (var line in File.ReadAllLines(filename))
                 {
                     if (line.Contains('\t'))
@@ -39,9 +39,9 @@ namespace GameReaderCommon
                         var key = line.Split('\t')[0];
                         // Only the first two fields are used; any further tabs are ignored.
                         var value = line.Split('\t')[1];
-                        if (!entries.ContainsKey(key))
+                        if (!loaded.ContainsKey(key))
                         {
-                            entries.Add(key, value);
+                            loaded.Add(key, value);
                         }
                         else
                         {
@@ -49,6 +49,7 @@ namespace GameReaderCommon
                         }
                     }
                 }
+                entries = loaded;
             }
             else if (debug)
             {
