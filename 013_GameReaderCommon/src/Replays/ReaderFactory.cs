@@ -14,7 +14,7 @@ namespace GameReaderCommon.Replays
         {
             var header = new byte[4];
             string headerstring;
-            using (var stream = new System.IO.FileStream(fileName, System.IO.FileMode.Open))
+            using (var stream = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
             {
                 stream.Read(header, 0, 4);
                 headerstring = Encoding.ASCII.GetString(header);
