@@ -221,7 +221,8 @@ namespace GameReaderCommon.Replays
         /// </summary>
         public void OnMetadataChanged()
         {
-            (this.Metadata as INotifyPropertyChanged).PropertyChanged += Metadata_PropertyChanged1;
+            if (this.Metadata is INotifyPropertyChanged metadata)
+                metadata.PropertyChanged += Metadata_PropertyChanged1;
         }
 
         private void Metadata_PropertyChanged1(object sender, PropertyChangedEventArgs e)
