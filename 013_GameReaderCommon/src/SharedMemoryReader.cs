@@ -150,11 +150,13 @@ namespace GameReaderCommon
         }
 
         /// <summary>
-        /// Disposing only stops the reader, the same as Stop.
+        /// Disposing stops the reader, the same as Stop, and releases the timer and any open map.
         /// </summary>
         public void Dispose()
         {
             Stop();
+            sharedMemoryRetryTimer.Dispose();
+            mmf?.Dispose();
         }
     }
 }
