@@ -191,12 +191,12 @@ namespace GameReaderCommon
 		public double LastPitStopDuration { get; internal set; }
 
 		/// <summary>
-		/// True when either IsInPit or IsInPitLane is above zero; both are integer flags, so any
+		/// True when either PitLimiterOn or IsInPitLane is above zero; both are integer flags, so any
 		/// positive value counts, not just 1.
 		/// </summary>
 		public Boolean IsPitlimiterOrPitLane()
 		{
-			return IsInPit > 0 || IsInPitLane > 0;
+			return PitLimiterOn > 0 || IsInPitLane > 0;
 		}
 
 		/// <summary>
