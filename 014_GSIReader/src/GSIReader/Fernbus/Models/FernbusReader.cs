@@ -14,6 +14,8 @@ namespace GSIReader.Fernbus.Models
     {
         private Timer PollTimer;
         private object lockObj = new object();
+        private object stateLock = new object();
+        private bool stopped;
         public FernbusWrap LatestData = new FernbusWrap();
 
         private Queue<(DateTime time, Location location)> Locationqueue = new Queue<(DateTime time, Location location)>();
@@ -26,18 +28,30 @@ namespace GSIReader.Fernbus.Models
 
         public void Dispose()
         {
-            PollTimer.Stop();
-            PollTimer.Dispose();
+            lock (stateLock)
+            {
+                stopped = true;
+                PollTimer.Stop();
+                PollTimer.Dispose();
+            }
         }
 
         public void Start()
         {
-            PollTimer.Enabled = true;
+            lock (stateLock)
+            {
+                stopped = false;
+                PollTimer.Enabled = true;
+            }
         }
 
         public void Stop()
         {
-            PollTimer.Enabled = false;
+            lock (stateLock)
+            {
+                stopped = true;
+                PollTimer.Enabled = false;
+            }
         }
 
         private void PollTimer_Elapsed(object sender, ElapsedEventArgs e)
@@ -53,9 +67,9 @@ namespace GSIReader.Fernbus.Models
                     // Fast rate chosen up front. Any exception in the requests below falls back to
                     // 5 s.
                     PollTimer.Interval = 15;
-                    // Reuses the existing wrapper. Readers that took a Clone keep their own
-                    // references to the previous sections.
-                    var temp = LatestData ?? new FernbusWrap();
+                    // Builds a fresh wrapper each poll so readers never see sections from
+                    // different polls.
+                    var temp = new FernbusWrap();
                     temp.Mission = FernbusHelper.GetMission();
                     temp.Player = FernbusHelper.GetPlayer();
                     temp.Vehicle = FernbusHelper.GetVehicle();
@@ -71,7 +85,11 @@ namespace GSIReader.Fernbus.Models
                     LatestData = null;
                 }
             }
-            PollTimer.Start();
+            lock (stateLock)
+            {
+                if (!stopped)
+                    PollTimer.Start();
+            }
         }
 
         /// <summary>
