@@ -10,6 +10,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using CSGSI.Nodes;
+using GameReaderCommon;
 using Google.FlatBuffers;
 using GSIReader.FarmingSimulator;
 using GSIReader.Fernbus;
@@ -98,9 +99,9 @@ public class GSIReaderTests
 
     /// <summary>
     /// A frame as the game builds it: wheels (front left, front right, rear left, rear right),
-    /// motion and dash tables under the root frame.
+    /// motion and dash tables under the root frame; a frame may leave the motion table out.
     /// </summary>
-    static byte[] KartKraftFrame()
+    static byte[] KartKraftFrame(float speed = 10, bool withMotion = true)
     {
         var b = new FlatBufferBuilder(256);
         var wheels = new[] { Surface.Asphalt, Surface.Asphalt, Surface.Kerb, Surface.Grass }.Select(surface =>
@@ -118,13 +119,14 @@ public class GSIReaderTests
         b.AddOffset(13, wheelsVector, 0);
         var motion = b.EndTable();
         b.StartTable(11);
-        b.AddFloat(0, 10, 0);
+        b.AddFloat(0, speed, 0);
         b.AddInt(5, -1, 0);
         b.AddInt(10, 3, 0);
         var dash = b.EndTable();
         b.StartTable(5);
         b.AddFloat(0, 12.5f, 0);
-        b.AddOffset(1, motion, 0);
+        if (withMotion)
+            b.AddOffset(1, motion, 0);
         b.AddOffset(2, dash, 0);
         b.Finish(b.EndTable());
         return b.SizedByteArray();
@@ -140,6 +142,8 @@ public class GSIReaderTests
             Assert.True(Until(plugins, "GameData.CompletedLaps", 3));
             Assert.True(Until(plugins, "GameData.OrientationPitch", 2.5));
             Assert.True(SpinWait.SpinUntil(() => plugins.GameManager.GameData.NewData?.FeedbackData is var f && f?.RearLeftWheelRumble == 1 && f.FrontLeftWheelRumble == 0, 5000));
+            Loopback.Send(((IUDPGame)plugins.GameManager).UDPPort, KartKraftFrame(20, withMotion: false));
+            Assert.True(Near(plugins, "GameData.SpeedKmh", 72));
         });
     }
 

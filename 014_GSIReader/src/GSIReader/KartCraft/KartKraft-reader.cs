@@ -58,8 +58,7 @@ namespace GSIReader.KartCraft
         public float WorldVelocityY { get; set; }
         public float WorldVelocityZ { get; set; }
         /// <summary>
-        /// Indexed 0 to 3 by the manager's wheel rumble loop, so it must hold four entries whenever
-        /// speed is above 1 km/h.
+        /// Indexed 0 to 3 by the manager's wheel rumble loop; wheels past its end get no rumble.
         /// </summary>
         public List<WheelsArray> WheelsArray { get; set; }
     }

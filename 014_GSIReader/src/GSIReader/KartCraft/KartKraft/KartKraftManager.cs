@@ -34,14 +34,14 @@ namespace GSIReader.KartCraft.KartKraft
 
         protected override Feedback.FeedbackData GD_FeedbackData()
         {
-            // Rumble is only set while moving above 1 km/h with a previous sample, so a stationary
-            // kart gets no surface effects.
-            bool e = data.GameRunning && data.NewData.SpeedKmh > 1 && data.GameOldData != null;
+            // Rumble is only set while moving above 1 km/h with a previous sample and wheel data, so
+            // a stationary kart gets no surface effects.
+            bool e = data.GameRunning && data.NewData.SpeedKmh > 1 && data.GameOldData != null && NewData.Raw.Motion?.WheelsArray != null;
             Feedback.FeedbackData @return = new Feedback.FeedbackData() { DefaultMaxSpeed = 30 };
             if (e)
             {
-                // Four wheels are assumed here; a WheelsArray shorter than four throws.
-                for (int a = 0; a < 4; a++)
+                // Up to four wheels are read; a shorter WheelsArray leaves the remaining wheels unset.
+                for (int a = 0; a < Math.Min(4, NewData.Raw.Motion.WheelsArray.Count); a++)
                 {
                     Feedback.FeedbackData args = @return;
                     int test = a;
