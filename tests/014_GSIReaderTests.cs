@@ -159,6 +159,14 @@ public class GSIReaderTests
             Assert.True(Until(plugins, "GameData.BrakeTemperatureRearLeft", 300d));
             Assert.True(Until(plugins, "GameData.CompletedLaps", 4));
             Assert.True(Until(plugins, "GameData.TrackLength", 5245d));
+            // Laps of 90, 95 and 92 s: the best lap stays 90 s.
+            foreach (var lap in new[] { 90f, 95f, 92f })
+            {
+                packet.LastLapTime = lap;
+                Loopback.Send(((IUDPGame)plugins.GameManager).UDPPort, Bytes(packet));
+                Assert.True(Until(plugins, "GameData.LastLapTime", TimeSpan.FromSeconds(lap)));
+            }
+            Assert.Equal(TimeSpan.FromSeconds(90), plugins.GetPropertyValue("DataCorePlugin.GameData.BestLapTime"));
         });
     }
 

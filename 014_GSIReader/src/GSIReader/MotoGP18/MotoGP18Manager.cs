@@ -214,8 +214,8 @@ namespace GSIReader.MotoGP18
     protected override TimeSpan GD_BestLapTime()
     {
       TimeSpan res = TimeSpan.FromSeconds(NewData.Raw.LastLapTime);
-      if (res > TimeSpan.Zero && OldData?.LastLapTime == TimeSpan.Zero) return res;
-      if (res < OldData?.LastLapTime) return res;
+      if (res > TimeSpan.Zero && OldData?.BestLapTime == TimeSpan.Zero) return res;
+      if (res < OldData?.BestLapTime) return res;
       return (OldData?.BestLapTime).GetValueOrDefault();
     }
 
