@@ -77,6 +77,7 @@ namespace GSIReader.NascarHeat
                 foreach (Process proc in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(TelemetryEnablerPath)))
                 {
                     proc.Kill();
+                    proc.WaitForExit();
                 }
             }
             catch (System.Exception e)
