@@ -26,6 +26,7 @@ namespace GSIReader.TrainSimulator
                 foreach (Process proc in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(TelemetryEnablerPath)))
                 {
                     proc.Kill();
+                    proc.WaitForExit();
                 }
             }
             catch (System.Exception e)
