@@ -60,12 +60,13 @@ public class LFSReaderTests
         return stream.ToArray();
     }
 
-    // The game's OutGauge packet (92 bytes): car XRT, RPM 6500, water 85 °C, a quarter tank.
+    // The game's OutGauge packet (92 bytes): car XRT, RPM 6500, water 85 °C, a quarter tank, every
+    // dash light available.
     static byte[] OutGauge(float speed, byte gear, uint showLights) => Bytes(w =>
     {
         w.Write(90000u); w.Write(Encoding.ASCII.GetBytes("XRT\0")); w.Write((ushort)0); w.Write(gear); w.Write((byte)0);
         foreach (var f in new[] { speed, 6500f, 0.8f, 85f, 0.25f, 2f, 90f }) w.Write(f);
-        w.Write(0u); w.Write(showLights);
+        w.Write(uint.MaxValue); w.Write(showLights);
         foreach (var f in new[] { 1f, 0f, 0f }) w.Write(f);
         w.Write(new byte[32]);
     });
@@ -145,6 +146,7 @@ public class LFSReaderTests
             Assert.Equal("N", Value(plugins, "Gear"));
             Assert.Equal(1, Value(plugins, "TurnIndicatorRight"));
             Assert.Equal(0, Value(plugins, "TurnIndicatorLeft"));
+            Assert.Equal(0, Value(plugins, "ABSActive"));
             Assert.Equal(85d, Value(plugins, "WaterTemperature"));
         }
         finally

@@ -173,7 +173,7 @@ namespace LFSReader
         /// The dash light bits only report that the system is shown as active, so ABS and TC report
         /// 0 or 1 only.
         /// </summary>
-        protected override int GD_ABSActive() => (NewData.Raw.DashLights.HasFlag(DashLightFlags.DL_ABS) ? 1 : 0);
+        protected override int GD_ABSActive() => (NewData.Raw.ShowLights.HasFlag(DashLightFlags.DL_ABS) ? 1 : 0);
 
         [NotAvailable]
         protected override int GD_ABSLevel() => 0;
@@ -297,9 +297,9 @@ namespace LFSReader
         /// The pit-speed light is the only pit signal here, so pit, pit lane and limiter all read
         /// the same flag.
         /// </summary>
-        protected override int GD_IsInPit() => (NewData.Raw.DashLights.HasFlag(DashLightFlags.DL_PITSPEED) ? 1 : 0);
+        protected override int GD_IsInPit() => (NewData.Raw.ShowLights.HasFlag(DashLightFlags.DL_PITSPEED) ? 1 : 0);
 
-        protected override int GD_IsInPitLane() => (NewData.Raw.DashLights.HasFlag(DashLightFlags.DL_PITSPEED) ? 1 : 0);
+        protected override int GD_IsInPitLane() => (NewData.Raw.ShowLights.HasFlag(DashLightFlags.DL_PITSPEED) ? 1 : 0);
 
         [NotAvailable]
         protected override TimeSpan GD_LastLapTime() => TimeSpan.Zero;
@@ -340,7 +340,7 @@ namespace LFSReader
         /// </summary>
         protected override double GD_SpeedKmh() => NewData.Raw.Speed * 3.6;
 
-        protected override int GD_TCActive() => (NewData.Raw.DashLights.HasFlag(DashLightFlags.DL_TC) ? 1 : 0);
+        protected override int GD_TCActive() => (NewData.Raw.ShowLights.HasFlag(DashLightFlags.DL_TC) ? 1 : 0);
 
         [NotAvailable]
         protected override int GD_TCLevel() => 0;
