@@ -44,7 +44,7 @@ public class AutomobilistaTests
         {
             Assert.True(Shown.All(plugins, ("GameData.SpeedKmh", 180d), ("GameData.Gear", "3"), ("GameData.Rpms", 6000d), ("GameData.CarModel", "Stock Car"),
                 ("GameData.TrackName", "Interlagos"), ("GameData.AirTemperature", 20d), ("GameData.RoadTemperature", 31d), ("GameData.CurrentLapTime", TimeSpan.FromSeconds(30)),
-                ("GameData.PlayerName", "Jane"), ("GameData.OpponentsCount", 2)));
+                ("GameData.PlayerName", "Jane"), ("GameData.OpponentsCount", 2), ("GameData.CurrentSectorIndex", 3)));
         }
         finally
         {

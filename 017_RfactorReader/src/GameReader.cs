@@ -160,9 +160,9 @@ namespace RfactorReader
             return TimeSpanFromSeconds(NewData.Raw.Data.currentET - NewData.Raw.CurrentPlayer.lapStartET);
         }
         /// <summary>
-        /// Sector 0 is clamped to 1, so callers always see an index of 1 or more.
+        /// Sector 0 is the final sector and reads as 3. Other values are clamped to 1, so callers always see an index of 1 or more.
         /// </summary>
-        protected override int GD_CurrentSectorIndex() { return Math.Max(1, NewData.Raw.CurrentPlayer.sector); }
+        protected override int GD_CurrentSectorIndex() { return NewData.Raw.CurrentPlayer.sector == 0 ? 3 : Math.Max(1, NewData.Raw.CurrentPlayer.sector); }
         protected override double? GD_DeltaToAllTimeBest()
         {
             return null;
