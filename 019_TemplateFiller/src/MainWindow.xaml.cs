@@ -614,7 +614,7 @@ namespace TemplateFiller
                         // comment starts. With a longest name of 10 and a 15-character define, the
                         // padding is 10 + 11 - 15 = 6 spaces, and it is never less than 1.
                         var m = TemplateContent.Where(i => i.entry != null && i.entry.Group == line.entry.Group).Max(i => i.entry.Name.Length);
-                        var spaces = Math.Max(1, m + 11 - tpl.Length);
+                        var spaces = Math.Max(1, m + 11 - (tpl?.Length ?? 0));
                         sb.Append(new string(' ', spaces) + "//");
                         var value = line.entry.Value;
 
