@@ -54,7 +54,6 @@ namespace TemplateFiller.PinoutControls
                                 p.Value.GroupNumber = tmp;
                                 done = true;
                                 p.Value.Usage = ip.Value;
-                                item.Entry.Conflict = null;
                             }else
                                 item.Entry.Conflict = "Pin already in use for " + p.Value.Usage;
                         }
