@@ -71,7 +71,9 @@ namespace SimHubWPF
 
         public async Task<string> ReadCookie()
         {
-            var r = await this.GetBrowser()?.MainFrame?.EvaluateScriptAsync("document.cookie");
+            var task = this.GetBrowser()?.MainFrame?.EvaluateScriptAsync("document.cookie");
+            if (task == null) return null;
+            var r = await task;
             // Returns null when the evaluated cookie value is not a string.
             return (r.Result as string);
         }
