@@ -101,6 +101,10 @@ namespace SimHubWPF.Controls
             dlg.ShowInputDialog(MainWindow.PluginManager, MainWindow.PluginManager.GeneratedInputs.Select(i => i.Key).ToList(),
                                 MainWindow.PluginManager.GeneratedActions.Where(i => !i.Value.Hidden).Select(i => i.Key).ToList(), new InputMapping(), (newmapping) =>
                                 {
+                                    if (newmapping == null)
+                                    {
+                                        return;
+                                    }
                                     (this.DataContext as IList<InputMapping>).Add(newmapping);
                                     // The added entry is the instance the dialog returned, so
                                     // selecting it by reference finds its row.
