@@ -35,9 +35,9 @@ namespace GameReaderCommon
 
         protected override void LoadFile(string filename)
         {
-            // Cleared before the file check, so a deleted file empties the table, though the
-            // previous scaler is kept.
-            entries.Clear();
+            // Filled aside and swapped in at the end, so readers never see a half-filled table. A
+            // deleted file empties the table, though the previous scaler is kept.
+            var loaded = new Dictionary<double, double>();
 
             if (File.Exists(filename))
             {
@@ -55,9 +55,9 @@ namespace GameReaderCommon
                             var value = double.Parse(line.Split('\t')[1]);
                             // The first occurrence of a key wins; later duplicates are only
                             // logged.
-                            if (!entries.ContainsKey(key))
+                            if (!loaded.ContainsKey(key))
                             {
-                                entries.Add(key, value);
+                                loaded.Add(key, value);
                             }
                             else
                             {
@@ -70,12 +70,12 @@ namespace GameReaderCommon
                         }
                     }
                 }
-                var ordered = entries.OrderBy(i => i.Key);
+                var ordered = loaded.OrderBy(i => i.Key);
                 try
                 {
                     // A spline needs at least two points; with zero or one, the interpolator is
                     // cleared.
-                    if (entries.Count > 1)
+                    if (loaded.Count > 1)
                     {
                         scaler = LinearSpline.Interpolate(ordered.Select(i => i.Key), ordered.Select(i => i.Value));
                     }
@@ -95,6 +95,7 @@ namespace GameReaderCommon
                 // watcher and trigger a reload.
                 File.Create(filename).Dispose();
             }
+            entries = loaded;
         }
 
         /// <summary>
