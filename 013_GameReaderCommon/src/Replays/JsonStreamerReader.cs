@@ -24,7 +24,7 @@ namespace GameReaderCommon.Replays
 
         public JsonStreamerReader(string fileName)
         {
-            fileStream = new FileStream(fileName, FileMode.Open);
+            fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             var stream = new StreamReader(new GZipStream(fileStream, CompressionMode.Decompress));
             serializer = new Newtonsoft.Json.JsonSerializer { TypeNameHandling = TypeNameHandling.Auto };
             jsonReader = new JsonTextReader(stream);
