@@ -116,6 +116,7 @@ public class LFSReaderTests
             Assert.Equal(TimeSpan.FromSeconds(61.5), Value(plugins, "LastLapTime"));
             Assert.Equal(5, Value(plugins, "TotalLaps"));
             Assert.Equal(1, Value(plugins, "TurnIndicatorLeft"));
+            Assert.Equal(0, Value(plugins, "IsInPitLane"));
             Assert.Equal(new[] { -1.5, 0.5, 1 }, (double[])Value(plugins, "CarCoordinates"));
             Assert.Equal(28.648, (double)Value(plugins, "OrientationPitch"), 3);
             var from = new IPEndPoint(IPAddress.Any, 0);

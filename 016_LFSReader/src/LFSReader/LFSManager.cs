@@ -240,7 +240,7 @@ namespace LFSReader
 
         protected override int GD_ABSActive()
         {
-            return NewData.Raw.DashLights.HasFlag(InSimDotNet.Out.DashLightFlags.DL_ABS) ? 1 : 0;
+            return NewData.Raw.ShowLights.HasFlag(InSimDotNet.Out.DashLightFlags.DL_ABS) ? 1 : 0;
         }
 
         [NotAvailable]
@@ -460,12 +460,12 @@ namespace LFSReader
 
         protected override int GD_IsInPit()
         {
-            return NewData.Raw.DashLights.HasFlag(InSimDotNet.Out.DashLightFlags.DL_PITSPEED) ? 1 : 0;
+            return NewData.Raw.ShowLights.HasFlag(InSimDotNet.Out.DashLightFlags.DL_PITSPEED) ? 1 : 0;
         }
 
         protected override int GD_IsInPitLane()
         {
-            return NewData.Raw.DashLights.HasFlag(InSimDotNet.Out.DashLightFlags.DL_PITSPEED) ? 1 : 0;
+            return NewData.Raw.ShowLights.HasFlag(InSimDotNet.Out.DashLightFlags.DL_PITSPEED) ? 1 : 0;
         }
 
         [NotAvailable]
@@ -546,7 +546,7 @@ namespace LFSReader
 
         protected override int GD_TCActive()
         {
-            return NewData.Raw.DashLights.HasFlag(InSimDotNet.Out.DashLightFlags.DL_TC) ? 1 : 0;
+            return NewData.Raw.ShowLights.HasFlag(InSimDotNet.Out.DashLightFlags.DL_TC) ? 1 : 0;
         }
 
         [NotAvailable]
