@@ -64,7 +64,7 @@ namespace ACSharedMemory
                 // (5.10). Every car in the dictionary is renumbered on each message, so positions
                 // stay 1..N with no gaps. Equal distances receive consecutive positions in an
                 // unspecified order.
-                foreach (var pair in RealtimeCarUpdates.OrderByDescending(i=> (float)(i.Value.Laps + i.Value.SplinePosition)))
+                foreach (var pair in RealtimeCarUpdates.OrderByDescending(i=> i.Value.Laps + i.Value.SplinePosition))
                 {
                     pair.Value.RacePosition = realTimePos;
                     realTimePos++;
@@ -332,12 +332,12 @@ namespace ACSharedMemory
         {
             // If the player id is not among CarIDs, the index is forced out of range so the length
             // check returns null instead of throwing.
-            var indexi = Array.IndexOf(data.GameNewData.Raw.Graphics.CarIDs, data.GameNewData.Raw.Graphics.PlayerCarID);
-            if (indexi == -1)
-                indexi = 999999;
-            if (indexi >= data.GameNewData.Raw.Graphics.CarCoordinates.Length)
+            var coordinateIndex = Array.IndexOf(data.GameNewData.Raw.Graphics.CarIDs, data.GameNewData.Raw.Graphics.PlayerCarID);
+            if (coordinateIndex == -1)
+                coordinateIndex = 999999;
+            if (coordinateIndex >= data.GameNewData.Raw.Graphics.CarCoordinates.Length)
                 return null;
-            return data.GameNewData.Raw.Graphics.CarCoordinates[indexi].Coordinates().Select(i => (double)i).ToArray();
+            return data.GameNewData.Raw.Graphics.CarCoordinates[coordinateIndex].Coordinates().Select(i => (double)i).ToArray();
         }
         protected override double GD_CarDamage1()
         {
@@ -538,11 +538,11 @@ namespace ACSharedMemory
             var isPlayer = !SpectatorMode && i.Value.CarIndex == data.GameNewData.Raw.Graphics.PlayerCarID;
             // This uses the same out-of-range trick as GD_CarCoordinates: a car without a
             // coordinate slot gets null Coordinates.
-            var indexi = Array.IndexOf(data.GameNewData.Raw.Graphics.CarIDs, i.Value.CarIndex);
-            if (indexi == -1)
-                indexi = 999999;
+            var coordinateIndex = Array.IndexOf(data.GameNewData.Raw.Graphics.CarIDs, i.Value.CarIndex);
+            if (coordinateIndex == -1)
+                coordinateIndex = 999999;
             return new Opponent {
-                Coordinates = indexi < data.GameNewData.Raw.Graphics.CarCoordinates.Length ? data.GameNewData.Raw.Graphics.CarCoordinates[indexi].Coordinates().Select(j => (double)j).ToArray() : null,
+                Coordinates = coordinateIndex < data.GameNewData.Raw.Graphics.CarCoordinates.Length ? data.GameNewData.Raw.Graphics.CarCoordinates[coordinateIndex].Coordinates().Select(j => (double)j).ToArray() : null,
                 Name = i.Value.CarEntry.Drivers[i.Value.DriverIndex].FirstName + " " + i.Value.CarEntry.Drivers[i.Value.DriverIndex].LastName,
                 Position = raceSession ? i.Value.RacePosition : i.Value.Position,
                 IsPlayer = isPlayer,

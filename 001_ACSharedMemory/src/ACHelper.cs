@@ -94,9 +94,9 @@ namespace ACSharedMemory
         }
 
 
-        static Process GetProcess(IEnumerable<Process> processes, string a)
+        static Process GetProcess(IEnumerable<Process> processes, string processName)
         {
-            return processes.FirstOrDefault(i => i.ProcessName.Equals(a, StringComparison.InvariantCultureIgnoreCase));
+            return processes.FirstOrDefault(i => i.ProcessName.Equals(processName, StringComparison.InvariantCultureIgnoreCase));
         }
 
 
@@ -109,9 +109,9 @@ namespace ACSharedMemory
             {
                 Current.Debug("Searching for AC process");
                 var processes = Process.GetProcesses();
-                foreach (var str in acProcessNames)
+                foreach (var processName in acProcessNames)
                 {
-                    lastprocess = GetProcess(processes, str);
+                    lastprocess = GetProcess(processes, processName);
                     if (lastprocess != null)
                     {
                         Current.Info("AC process found");

@@ -268,7 +268,7 @@ namespace ACSharedMemory
 
         protected override int GD_Flag_Blue() => NewData.Raw.Graphics.Flags == AC_FLAGS.AC_BLUE_FLAG ? 1 : 0;
 
-        protected override int GD_Flag_Checkered() => (int)(NewData.Raw.Graphics.Flags == AC_FLAGS.AC_CHECKERED_FLAG ? 1 : 0);
+        protected override int GD_Flag_Checkered() => NewData.Raw.Graphics.Flags == AC_FLAGS.AC_CHECKERED_FLAG ? 1 : 0;
 
         protected override int GD_Flag_White() => NewData.Raw.Graphics.Flags == AC_FLAGS.AC_WHITE_FLAG ? 1 : 0;
 
