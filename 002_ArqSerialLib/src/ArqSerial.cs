@@ -22,7 +22,7 @@ namespace ArqSerialLib
             this.Serial.WriteTimeout = 500;
             // Infinite read timeout so the background reader blocks until a byte arrives instead
             // of throwing; ReadTimeout below governs the caller-facing wait.
-            this.Serial.ReadTimeout = -1;
+            this.Serial.ReadTimeout = SerialPort.InfiniteTimeout;
             this.Serial.DtrEnable = true; 
             DatagramMaxLength = datagramMaxLength;
             MaxAheadDatagrams = maxAheadDatagrams;
@@ -32,7 +32,7 @@ namespace ArqSerialLib
         {
             Serial = sp;
             this.Serial.WriteTimeout = 500;
-            this.Serial.ReadTimeout = -1;
+            this.Serial.ReadTimeout = SerialPort.InfiniteTimeout;
             this.Serial.DtrEnable = true;
             DatagramMaxLength = datagramMaxLength;
             MaxAheadDatagrams = maxAheadDatagrams;
@@ -481,8 +481,8 @@ namespace ArqSerialLib
                 else if (type == 0x08) //Single byte
                 {
                     //Single datum
-                    byte numBytes = (byte)this.Serial.ReadByte();
-                    this.IncomingData.Enqueue(numBytes);
+                    byte datum = (byte)this.Serial.ReadByte();
+                    this.IncomingData.Enqueue(datum);
                 }
                 else if (type == 0x09) //Custom packet
                 {
