@@ -51,11 +51,11 @@ namespace BA63Driver
         {
             // Only a device whose output report is 33 bytes is accepted, which matches the 32-byte
             // buffers written here plus one byte.
-            var devlist = HIDDevice.getConnectedDevices(0xaa7, pid).Where(i => ((i.VID == 0xaa7) && (i.PID == pid) && (i.OUT_reportByteLength == 33))).FirstOrDefault();
+            var deviceInfo = HIDDevice.getConnectedDevices(0xaa7, pid).Where(i => ((i.VID == 0xaa7) && (i.PID == pid) && (i.OUT_reportByteLength == 33))).FirstOrDefault();
 
-            if (devlist != null)
+            if (deviceInfo != null)
             {
-                var retval = new BA63Driver(new HIDDevice(devlist.devicePath, false));
+                var retval = new BA63Driver(new HIDDevice(deviceInfo.devicePath, false));
                 // Charset is set before clearing, so a freshly opened display always starts blank
                 // with charset 0x31.
                 retval.SetCharset(0x31);
@@ -108,11 +108,11 @@ namespace BA63Driver
             SendControlSequence(device, CURSORTOLINEMESSAGE[line - 1]);
         }
 
-        public void Write(string msgu)
+        public void Write(string text)
         {
             // Text is encoded as code page 858 and cut to 20 bytes, so longer strings are
             // truncated rather than wrapped.
-            byte[] message = Encoding.GetEncoding("cp858").GetBytes(msgu).Take(20).ToArray();
+            byte[] message = Encoding.GetEncoding("cp858").GetBytes(text).Take(20).ToArray();
             SendControlSequence(device, message);
         }
 

@@ -8,7 +8,7 @@ namespace BA63Driver
     public class PSELMXLedsDriver : IDisposable, ILedDriver
     {
         private HidSharp.HidDevice device;
-        private HidSharp.HidStream hs;
+        private HidSharp.HidStream stream;
         private byte[] oldData = null;
 
         [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -26,14 +26,14 @@ namespace BA63Driver
                     buff[0] = 0x00;
                     buff[1] = packetId;
                     Array.Copy(data, 0, buff, 2, data.Length);
-                    this.hs.SetFeature(buff);
+                    this.stream.SetFeature(buff);
                 }
                 catch (Exception)
                 {
                     // The stream is released on failure and IsConnected keeps later calls from
                     // touching the null stream.
-                    hs.Dispose();
-                    hs = null;
+                    stream.Dispose();
+                    stream = null;
                     IsConnected = false;
                 }
             }
@@ -88,7 +88,7 @@ namespace BA63Driver
                     byte[] buff = new byte[32];
 
                     buff[1] = 0x40;
-                    this.hs.SetFeature(buff);
+                    this.stream.SetFeature(buff);
                 }
                 catch
                 {
@@ -102,7 +102,7 @@ namespace BA63Driver
             this.device = device;
             // If opening the stream fails, the driver is returned but disconnected, so all sends
             // do nothing.
-            if (device.TryOpen(out this.hs))
+            if (device.TryOpen(out this.stream))
             {
                 IsConnected = true;
                 return;
@@ -114,12 +114,12 @@ namespace BA63Driver
         {
             // The first product id is tried before the second; only the first matching device is
             // used.
-            var devlist = HidSharp.DeviceList.Local.GetHidDevices(1240, 0x32AF).FirstOrDefault()
+            var hidDevice = HidSharp.DeviceList.Local.GetHidDevices(1240, 0x32AF).FirstOrDefault()
                         ?? HidSharp.DeviceList.Local.GetHidDevices(1240, 0xF1CB).FirstOrDefault();
 
-            if (devlist != null)
+            if (hidDevice != null)
             {
-                return new PSELMXLedsDriver(devlist);
+                return new PSELMXLedsDriver(hidDevice);
             }
 
             return null;
@@ -127,7 +127,7 @@ namespace BA63Driver
 
         public void Dispose()
         {
-            hs?.Dispose();
+            stream?.Dispose();
         }
 
         public void Clear()

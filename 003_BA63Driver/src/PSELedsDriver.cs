@@ -93,12 +93,11 @@ namespace BA63Driver
 
         public static ILedDriver GetDevice(int pid = 512)
         {
-            var devlist = HIDInterface.HIDDevice.getConnectedDevices(0x04D8, 0x4BB4).FirstOrDefault();
+            var deviceInfo = HIDInterface.HIDDevice.getConnectedDevices(0x04D8, 0x4BB4).FirstOrDefault();
 
-            if (devlist != null)
+            if (deviceInfo != null)
             {
-                var retval = new PSELedsDriver(new HIDInterface.HIDDevice(devlist.devicePath, false));
-                return retval;
+                return new PSELedsDriver(new HIDInterface.HIDDevice(deviceInfo.devicePath, false));
             }
 
             return null;
