@@ -102,12 +102,12 @@ namespace CodemastersReader
             return true;
         }
 
-        private List<XmlNode> GetUdpNodes(XmlDocument d)
+        private List<XmlNode> GetUdpNodes(XmlDocument doc)
         {
             var result = new List<XmlNode>();
-            foreach (var i in UdpNodesName())
+            foreach (var nodeName in UdpNodesName())
             {
-                result.AddRange(d.SelectNodes(UdpNodesPath() + "/" + i).Cast<XmlNode>());
+                result.AddRange(doc.SelectNodes(UdpNodesPath() + "/" + nodeName).Cast<XmlNode>());
             }
             return result;
         }
@@ -126,10 +126,10 @@ namespace CodemastersReader
                     {
 
                         var nodes = GetUdpNodes(doc);
-                        XmlNode tar = null;
+                        XmlNode matchingNode = null;
                         foreach (var node in nodes)
                         {
-                            bool conditionnotmet = true;
+                            bool allMatch = true;
                             foreach (var item in attr.GetType().GetProperties())
                             {
                                 // The flag stays true only when every property of UDPNodeValid
@@ -137,16 +137,16 @@ namespace CodemastersReader
                                 // enabled="true" and the current port.
                                 if (item.GetValue(attr).ToString() != XmldocumentHelper.GetAttributeValue(node, item.Name))
                                 {
-                                    conditionnotmet = false;
+                                    allMatch = false;
                                 }
                             }
-                            if (conditionnotmet)
+                            if (allMatch)
                             {
-                                tar = node;
+                                matchingNode = node;
                                 break;
                             }
                         }
-                        if (tar == null)
+                        if (matchingNode == null)
                         {
                             res.Add(GameInstallStatus.DisabledForGame);
                         }
