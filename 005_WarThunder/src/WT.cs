@@ -278,7 +278,7 @@ namespace WarThunder
         {
             // The polling loop runs for the whole life of the reader and only stops after Exit
             // sets the flag.
-            PollThread = new Task(() => PollTimer_Elapsed(null, null));
+            PollThread = new Task(() => PollLoop(null, null));
             PollThread.Start();
         }
 
@@ -321,7 +321,7 @@ namespace WarThunder
         {
             return false;
         }
-        private void PollTimer_Elapsed(object sender, ElapsedEventArgs e)
+        private void PollLoop(object sender, ElapsedEventArgs e)
         {
             while(!exit)
             {
@@ -411,17 +411,15 @@ namespace WarThunder
             {
                 // Reads the snapshots kept by the poll task rather than asking the server, so this
                 // call does not wait on the network for the state and indicators it returns.
-                var state = lastState;
-                var indicators = lastIndicators;
                 data = new WTData()
                 {
-                    State = state,
-                    Indicators = indicators,
+                    State = lastState,
+                    Indicators = lastIndicators,
                 };
                 // altitude_10k is multiplied by 0.3048 (feet to metres), for example 10000 gives
                 // 3048. If no indicators have been read yet, the null access throws, the catch
                 // swallows it, and the method returns null.
-                data.AltitudeMeter = (double)(data.Indicators.altitude_10k * 0.3048);
+                data.AltitudeMeter = data.Indicators.altitude_10k * 0.3048;
             }
             catch { }
             return data;
