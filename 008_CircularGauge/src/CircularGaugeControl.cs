@@ -460,11 +460,10 @@ namespace CircularGauge
                 {
                     boost = minacc;
                 }
-                var newangle = boost;
 
                 // When this step would cross the target, the needle snaps to it, so neither the
                 // 0.7 minimum nor the 6 cap makes it overshoot and swing back.
-                var nextNeedleAngle = lastNeedleAngle + newangle;
+                var nextNeedleAngle = lastNeedleAngle + boost;
                 //if we have increaesd over the target angle , the set the new angle to target angle since we have already reached
                 if (lastNeedleAngle <= targetAngle && nextNeedleAngle >= targetAngle)
                 {
@@ -884,16 +883,13 @@ namespace CircularGauge
             }
 
             var endAngle = ScaleStartAngle + ScaleSweepAngle;
-            // optimalAngleEndValue holds the angle where the optimal band starts, and
-            // optimalAngleStartValue holds the angle where it ends. The three calls below depend
-            // on that.
-            double optimalAngleEndValue = ScaleStartAngle + optimalRangeStartValue;
-            double optimalAngleStartValue = ScaleStartAngle + optimalRangeEndValue;
+            double optimalBandStartAngle = ScaleStartAngle + optimalRangeStartValue;
+            double optimalBandEndAngle = ScaleStartAngle + optimalRangeEndValue;
             // A band of zero width draws nothing, because DrawArc returns null for equal angles.
             // This happens, for example, when the optimal range starts at MinValue.
-            DrawArc(this.optimalHost, optimalAngleEndValue, optimalAngleStartValue, RangeIndicatorRadius, RangeIndicatorThickness, this.OptimalRangeStyle.RangeColor);
-            DrawArc(this.optimalHost, ScaleStartAngle, optimalAngleEndValue, RangeIndicatorRadius, RangeIndicatorThickness, this.BelowOptimalRangeStyle.RangeColor);
-            DrawArc(this.optimalHost, optimalAngleStartValue, endAngle, RangeIndicatorRadius, RangeIndicatorThickness, this.AboveOptimalRangeStyle.RangeColor);
+            DrawArc(this.optimalHost, optimalBandStartAngle, optimalBandEndAngle, RangeIndicatorRadius, RangeIndicatorThickness, this.OptimalRangeStyle.RangeColor);
+            DrawArc(this.optimalHost, ScaleStartAngle, optimalBandStartAngle, RangeIndicatorRadius, RangeIndicatorThickness, this.BelowOptimalRangeStyle.RangeColor);
+            DrawArc(this.optimalHost, optimalBandEndAngle, endAngle, RangeIndicatorRadius, RangeIndicatorThickness, this.AboveOptimalRangeStyle.RangeColor);
         }
         /// <summary>
         /// Draws the segment.
@@ -958,19 +954,19 @@ namespace CircularGauge
         /// Returns null when the host ends up with zero width or height. The bitmap is frozen, so
         /// it cannot change afterwards.
         /// </summary>
-        public RenderTargetBitmap GetBitmap(FrameworkElement ticksHost)
+        public RenderTargetBitmap GetBitmap(FrameworkElement host)
         {
 
 
-            ticksHost.Arrange(new Rect(new Size(Radius * 2, Radius * 2)));
-            ticksHost.Measure(new Size(Radius * 2, Radius * 2));
+            host.Arrange(new Rect(new Size(Radius * 2, Radius * 2)));
+            host.Measure(new Size(Radius * 2, Radius * 2));
 
-            if (ticksHost.ActualWidth == 0 || ticksHost.ActualHeight == 0)
+            if (host.ActualWidth == 0 || host.ActualHeight == 0)
             {
                 return null;
             }
-            RenderTargetBitmap render = new RenderTargetBitmap((int)ticksHost.ActualWidth, (int)ticksHost.ActualHeight, 96d, 96d, System.Windows.Media.PixelFormats.Pbgra32);
-            render.Render(ticksHost);
+            RenderTargetBitmap render = new RenderTargetBitmap((int)host.ActualWidth, (int)host.ActualHeight, 96d, 96d, System.Windows.Media.PixelFormats.Pbgra32);
+            render.Render(host);
             render.Freeze();
             return render;
         }
