@@ -249,7 +249,7 @@ namespace SerialDash
                    
   
                
-                    bool retry = true;
+                    bool firstAttemptOk = true;
                     try
                     {
                         // The handshake reply is a single model letter, and only 'a' to 'j' is
@@ -262,14 +262,14 @@ namespace SerialDash
                     catch
                     {
                         // Any failure in the first attempt leads to the retry below.
-                        retry = false;
+                        firstAttemptOk = false;
                     }
                     // A missing or out-of-range reply makes it retry. The same underlying
                     // SerialPort is rewrapped in an ArqSerialPort and the handshake repeated.
                     // SetAcqTriggers has no effect on that type, and a failure here goes to the
                     // outer catch.
-                    retry = retry && versionReceived >= 'a' && versionReceived <= 'j';
-                    if (!retry)
+                    firstAttemptOk = firstAttemptOk && versionReceived >= 'a' && versionReceived <= 'j';
+                    if (!firstAttemptOk)
                     {
                         serialConnection = new ArqSerialPort(
                             ((serialConnection as FlowSerialPort).serialPort as SerialPort), 16, 1);
@@ -551,7 +551,7 @@ namespace SerialDash
             FlowSerialPort fsp = com as FlowSerialPort;
             if (fsp != null)
             {
-                fsp.AcqTrigger = 16;
+                fsp.AcqTrigger = DashProtocol.AutoAcqTrigger;
                 fsp.AutoAcqLateMessages = 1;
             }
         }

@@ -65,8 +65,8 @@ namespace SerialDash
                 do
                 {
                     comparand = propertyChanged;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(comparand, value);
-                    propertyChanged = Interlocked.CompareExchange(ref _PropertyChanged, value2, comparand);
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Combine(comparand, value);
+                    propertyChanged = Interlocked.CompareExchange(ref _PropertyChanged, updated, comparand);
                 }
                 while ((object)propertyChanged != comparand);
             }
@@ -79,8 +79,8 @@ namespace SerialDash
                 do
                 {
                     comparand = propertyChanged;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(comparand, value);
-                    propertyChanged = Interlocked.CompareExchange(ref _PropertyChanged, value2, comparand);
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Remove(comparand, value);
+                    propertyChanged = Interlocked.CompareExchange(ref _PropertyChanged, updated, comparand);
                 }
                 while ((object)propertyChanged != comparand);
             }
@@ -91,10 +91,9 @@ namespace SerialDash
             // Reads the field once so a concurrent unsubscribe cannot null it between the check
             // and the call.
             PropertyChangedEventHandler propertyChanged = _PropertyChanged;
-            PropertyChangedEventHandler propertyChangedEventHandler = propertyChanged;
-            if (propertyChangedEventHandler != null)
+            if (propertyChanged != null)
             {
-                propertyChangedEventHandler(this, eventArgs);
+                propertyChanged(this, eventArgs);
             }
         }
     }
