@@ -113,9 +113,9 @@ namespace R3EReader
         {
             // Feedback values are filled in only while the game runs, a previous sample exists and
             // the car is moving faster than 1 km/h. Otherwise every value is left at its default.
-            var maxSpeed = data.GameRunning && data.NewData.SpeedKmh > 1 && data.GameOldData != null;
+            var doFeedback = data.GameRunning && data.NewData.SpeedKmh > 1 && data.GameOldData != null;
             var feedbackData = new FeedbackData() { DefaultMaxSpeed = 150 };
-            if (maxSpeed)
+            if (doFeedback)
             {
                 feedbackData.AngularVelocityX = NewData.Raw.Player.LocalAngularVelocity.X;
                 // The Y and Z angular velocity axes are swapped when mapped to the feedback axes.
