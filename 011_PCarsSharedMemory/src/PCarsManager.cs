@@ -211,7 +211,7 @@ namespace PCarsSharedMemory
             {
                 // Clamped because the game can report a negative sector, and GD_Sector1Time and
                 // GD_Sector2Time compare against this index.
-                return Math.Max(0, (int)NewData.Raw.mParticipantData[pIdx].mCurrentSector);
+                return Math.Max(0, NewData.Raw.mParticipantData[pIdx].mCurrentSector);
             }
             return 0;
         }

@@ -365,7 +365,7 @@ namespace PCarsSharedMemory.PC2 {
         }
 
         protected override string GD_Gear() {
-            return GetGear((int)NewData.Raw.mGear);
+            return GetGear(NewData.Raw.mGear);
         }
 
         protected override int GD_IsInPit() {

@@ -44,9 +44,9 @@ namespace PCarsSharedMemory.PC2UDP {
 		private bool HasBeenValid;
 		public bool IsComplete()
 		{
-			// Telemetry must be newer than 20 seconds despite the variable name.
-			var ThirtySecondsAgo = DateTime.Now.AddSeconds(-20);
-			var isValid = (sTelemetryDataReceived > ThirtySecondsAgo) &&
+			// Telemetry must be newer than 20 seconds.
+			var twentySecondsAgo = DateTime.Now.AddSeconds(-20);
+			var isValid = (sTelemetryDataReceived > twentySecondsAgo) &&
 							sRaceDataReceived != null &&
 							sParticipantsDataReceived != null &&
 							sTimingsDataReceived != null &&

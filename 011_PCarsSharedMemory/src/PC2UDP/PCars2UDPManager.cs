@@ -146,10 +146,10 @@ namespace PCarsSharedMemory.PC2UDP
                         // sTyreY change per second between the last two distinct packets, scaled
                         // by 1000; e.g. a 0.002 rise over 0.02 s gives 100. A zero time gap makes
                         // 0/0 NaN, which is skipped so the previous value stays.
-                        double rps = (this.data.GameNewData.Raw.sTelemetryData.sTyreY[i] - lastsTyreY[i])/
+                        double suspensionVelocity = (this.data.GameNewData.Raw.sTelemetryData.sTyreY[i] - lastsTyreY[i])/
                                 (this.data.GameNewData.Raw.sTelemetryDataReceived - lastsTyreYchanged).TotalSeconds*1000;
-                        if (!double.IsNaN(rps))
-                            f.SuspensionVelocity[i] = rps;
+                        if (!double.IsNaN(suspensionVelocity))
+                            f.SuspensionVelocity[i] = suspensionVelocity;
                     }
                 }
                 // The reference sample advances only when the packet number changes, so repeated
@@ -565,8 +565,8 @@ namespace PCarsSharedMemory.PC2UDP
         {
             // Bit 0x8000 set means the event is timed rather than lap limited; only a lap-limited
             // event reports its lap count, otherwise 0.
-            bool isRace = (NewData.Raw.sRaceData.sLapsTimeInEvent & 0x8000) == 0;
-            if (isRace)
+            bool isLapLimited = (NewData.Raw.sRaceData.sLapsTimeInEvent & 0x8000) == 0;
+            if (isLapLimited)
                 return NewData.Raw.sRaceData.sLapsTimeInEvent;
             return 0;
         }
@@ -670,7 +670,7 @@ namespace PCarsSharedMemory.PC2UDP
         protected override PC2UDPTelemetryContainer GetNewRawData() => datareader.LatestData.Clone();
 
         protected override bool IsGamePaused()
-        => (NewData.Raw.sTelemetryData.sViewedParticipantIndex < 0 || NewData.Raw.sGameStateData.mGameState == 3);
+        => (NewData.Raw.sTelemetryData.sViewedParticipantIndex < 0 || NewData.Raw.sGameStateData.mGameState == (int)EGameState.Paused);
 
         protected override bool IsGameRunning() => CheckGameRunning();
 
