@@ -143,17 +143,17 @@ namespace TelemetryExporter
         }
 
         /// <summary>
-        /// Reinterprets the memory of s1 as T by pinning and marshalling, so both layouts must
+        /// Reinterprets the memory of source as T by pinning and marshalling, so both layouts must
         /// match field for field. A value type argument is boxed first, and the copy is taken from
         /// the box.
         /// </summary>
-        private static T CopyStruct<T>(object s1)
+        private static T CopyStruct<T>(object source)
         {
-            GCHandle gcHandle1 = GCHandle.Alloc(s1, GCHandleType.Pinned);
-            T structure = (T)Marshal.PtrToStructure(gcHandle1.AddrOfPinnedObject(), typeof(T));
+            GCHandle gcHandle = GCHandle.Alloc(source, GCHandleType.Pinned);
+            T structure = (T)Marshal.PtrToStructure(gcHandle.AddrOfPinnedObject(), typeof(T));
             // The handle is freed right after the copy, but an exception from PtrToStructure would
             // skip Free.
-            gcHandle1.Free();
+            gcHandle.Free();
             return structure;
         }
 
@@ -194,19 +194,19 @@ namespace TelemetryExporter
             };
         }
 
-        private Wheel Convert(LWheelPacket wheel_lf)
+        private Wheel Convert(LWheelPacket wheel)
         {
             var ret = new Wheel();
-            ret.skid_amount = wheel_lf.skid_amount;
-            ret.speed = wheel_lf.speed;
-            ret.wheel_flags = wheel_lf.wheel_flags;
-            ret.surface = (TelemetrySurfaceType)wheel_lf.surface;
-            ret.lat_terrain_speed = wheel_lf.lat_terrain_speed;
-            ret.lon_terrain_speed = wheel_lf.lon_terrain_speed;
-            ret.brake_pressure = wheel_lf.brake_pressure;
-            ret.wheel_speed_diff = wheel_lf.wheel_speed_diff;
-            ret.wheel_slip = wheel_lf.wheel_slip;
-            ret.wheel_vert_pressure = wheel_lf.wheel_vert_pressure;
+            ret.skid_amount = wheel.skid_amount;
+            ret.speed = wheel.speed;
+            ret.wheel_flags = wheel.wheel_flags;
+            ret.surface = (TelemetrySurfaceType)wheel.surface;
+            ret.lat_terrain_speed = wheel.lat_terrain_speed;
+            ret.lon_terrain_speed = wheel.lon_terrain_speed;
+            ret.brake_pressure = wheel.brake_pressure;
+            ret.wheel_speed_diff = wheel.wheel_speed_diff;
+            ret.wheel_slip = wheel.wheel_slip;
+            ret.wheel_vert_pressure = wheel.wheel_vert_pressure;
             return ret;
         }
 
@@ -229,11 +229,11 @@ namespace TelemetryExporter
         
         protected static LCarPacket get_focus_car_packet(int viewport_idx)
         {
-            bool? nullable = MGIGameMaster.TryGlobal()?.IsFocusCar(viewport_idx);
-            // Returns null both when the game master is missing (nullable has no value) and when
+            bool? isFocusCar = MGIGameMaster.TryGlobal()?.IsFocusCar(viewport_idx);
+            // Returns null both when the game master is missing (isFocusCar has no value) and when
             // the viewport has no focus car.
-            if (!(nullable == true & nullable.HasValue))
-                return (LCarPacket) null;
+            if (!(isFocusCar == true & isFocusCar.HasValue))
+                return null;
             int car_id = MGIGameMaster.GetGlobal().GetFocusCar(viewport_idx);
             return MGIProviderManager.GetGlobal().GetPhysXProvider().GetCarPacket(car_id);
         }
