@@ -23,11 +23,11 @@ namespace GameReaderCommon
                     // A null source value, such as a boxed null, gives false for every member.
                     if(raw != null)
                     {
-                        var obj = (T)raw;
+                        var currentValue = (T)raw;
                         if (IsFlag)
-                            return obj.HasFlag((T)enumvalue);
+                            return currentValue.HasFlag((T)enumvalue);
                         else
-                            return obj.Equals((T)enumvalue);
+                            return currentValue.Equals((T)enumvalue);
                     }
                     return false;
                 };

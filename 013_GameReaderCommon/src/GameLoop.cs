@@ -9,7 +9,7 @@ namespace GameReaderCommon
 	public class GameLoop
 	{
 		private Thread loopThread;
-		private double id;
+		private double frameIndex;
 		public Action<Object, ElapsedEventArgs> Elapsed { get; internal set; }
 
 		/// <summary>
@@ -61,7 +61,7 @@ namespace GameReaderCommon
 
 						while (framePlan - elapsed.TotalMilliseconds  < 0)
 						{
-							id++;
+							frameIndex++;
 							framePlan = GetFramePlan();
 						}
 
@@ -69,7 +69,7 @@ namespace GameReaderCommon
 						// before the plan.
 						Thread.Sleep(Math.Max(0, (int) (framePlan - elapsed.TotalMilliseconds) + 1));
 
-						id++;
+						frameIndex++;
 
 						// Checked again after the sleep, so disabling during the wait stops any
 						// further callback.
@@ -89,7 +89,7 @@ namespace GameReaderCommon
 
 		private double GetFramePlan()
 		{
-			return ((double)1000 / TargetFramerate) * id;
+			return ((double)1000 / TargetFramerate) * frameIndex;
 		}
 
 		public int Interval
@@ -109,7 +109,7 @@ namespace GameReaderCommon
 						TargetFramerate = (int)Math.Max(1, Math.Round(Math.Min(1000d / value, 60d), 0));
 						// Restarts the schedule from frame 1 so the old plan does not carry over
 						// to the new rate.
-						id = 1;
+						frameIndex = 1;
 						StopWatch.Restart();
 					}
 				}

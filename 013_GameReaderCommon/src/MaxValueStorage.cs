@@ -28,7 +28,7 @@ namespace GameReaderCommon
 
         void Save()
         {
-            if (MaxStore.Keys.Cast<string>().Any(i => !string.IsNullOrEmpty(i) || !(i ?? "").StartsWith("UNKNOW")))
+            if (MaxStore.Keys.Any(i => !string.IsNullOrEmpty(i) || !(i ?? "").StartsWith("UNKNOW")))
                 MaxStore.ToJsonFile(SettingsPath);
         }
 

@@ -86,8 +86,8 @@ namespace GameReaderCommon.Replays
         {
             foreach (var b in this.Bookmarks)
             {
-                (b as INotifyPropertyChanged).PropertyChanged -= ReplayStatus_PropertyChanged;
-                (b as INotifyPropertyChanged).PropertyChanged += ReplayStatus_PropertyChanged; ;
+                (b as INotifyPropertyChanged).PropertyChanged -= Bookmark_PropertyChanged;
+                (b as INotifyPropertyChanged).PropertyChanged += Bookmark_PropertyChanged; ;
             }
         }
 
@@ -118,7 +118,7 @@ namespace GameReaderCommon.Replays
         /// <summary>
         /// Any bookmark property edit saves the whole list at once.
         /// </summary>
-        private void ReplayStatus_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void Bookmark_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             SaveBookmarks();
         }
@@ -222,10 +222,10 @@ namespace GameReaderCommon.Replays
         public void OnMetadataChanged()
         {
             if (this.Metadata is INotifyPropertyChanged metadata)
-                metadata.PropertyChanged += Metadata_PropertyChanged1;
+                metadata.PropertyChanged += Metadata_PropertyChanged;
         }
 
-        private void Metadata_PropertyChanged1(object sender, PropertyChangedEventArgs e)
+        private void Metadata_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Metadata is saved to "<replay>.metadata", using the FileName current at the time of
             // the change.

@@ -73,7 +73,7 @@ namespace GameReaderCommon.Launcher.Default
                 Items = values.Select(i => new RadioButtonListAdapterItem<T>(i, keySelector(i) == selectedValue)).ToList();
                 foreach (var item in Items)
                 {
-                    item.IsSelectedChanged += I_IsSelectedChanged;
+                    item.IsSelectedChanged += Item_IsSelectedChanged;
                 }
             }
             else
@@ -86,7 +86,7 @@ namespace GameReaderCommon.Launcher.Default
 
         }
 
-        private void I_IsSelectedChanged(object sender, EventArgs e)
+        private void Item_IsSelectedChanged(object sender, EventArgs e)
         {
             var item = sender as RadioButtonListAdapterItem<T>;
             var key = KeySelector(item.Value);
