@@ -95,7 +95,7 @@ namespace GSIReader.CSGO
 
         public override GameStateEx GetDataSample()
         {
-            var ex = new GameStateEx {
+            var sample = new GameStateEx {
                 Round = new RoundNode(""),
                 Provider = new ProviderNode(""),
                 Player = new PlayerNode(""),
@@ -109,9 +109,9 @@ namespace GSIReader.CSGO
             // Ten empty weapon slots so the sample exposes weapon fields.
             for (int i = 0; i < 10; i++)
             {
-                ex.Player.Weapons._weapons.Add(new WeaponNode(""));
+                sample.Player.Weapons._weapons.Add(new WeaponNode(""));
             }
-            return ex;
+            return sample;
         }
 
         protected override GameStateEx GetNewRawData() {

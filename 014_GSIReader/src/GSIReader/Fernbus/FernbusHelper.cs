@@ -74,8 +74,7 @@ namespace GSIReader.Fernbus
         {
 
             string ipAdress = "127.0.0.1";
-            int portNumber = Port;
-            IPEndPoint ep = new IPEndPoint(IPAddress.Parse(ipAdress), portNumber);
+            IPEndPoint ep = new IPEndPoint(IPAddress.Parse(ipAdress), Port);
             Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             s.Connect(ep);
 

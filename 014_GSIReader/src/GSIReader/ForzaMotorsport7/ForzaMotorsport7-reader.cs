@@ -47,56 +47,56 @@ namespace GSIReader.ForzaMotorsport7 {
             return new Forzareader<T>(port);
         }
         protected override Feedback.FeedbackCapabilities GD_GetFeedbackCapabilities() {
-            Feedback.FeedbackCapabilities @return = new Feedback.FeedbackCapabilities();
-            @return.Brake = true;
-            @return.Gear = true;
-            @return.GearGrinding = false;
-            @return.RPM = true;
-            @return.WheelsRumble = true;
-            @return.Speed = true;
-            @return.SuspensionVelocity = true;
-            @return.WheelsSlip = true;
-            @return.WheelsRPS = true;
-            @return.WheelsSpeed = false;
-            @return.YawPitchRoll = true;
-            return @return;
+            Feedback.FeedbackCapabilities capabilities = new Feedback.FeedbackCapabilities();
+            capabilities.Brake = true;
+            capabilities.Gear = true;
+            capabilities.GearGrinding = false;
+            capabilities.RPM = true;
+            capabilities.WheelsRumble = true;
+            capabilities.Speed = true;
+            capabilities.SuspensionVelocity = true;
+            capabilities.WheelsSlip = true;
+            capabilities.WheelsRPS = true;
+            capabilities.WheelsSpeed = false;
+            capabilities.YawPitchRoll = true;
+            return capabilities;
 
         }
         protected override Feedback.FeedbackData GD_FeedbackData()
         {
             // Feedback is only filled above 1 km/h with a previous sample, because each velocity
             // needs two packets.
-            bool e = data.GameRunning && data.NewData.SpeedKmh > 1 && data.GameOldData != null;
-            Feedback.FeedbackData @return = new Feedback.FeedbackData() { DefaultMaxSpeed = 150 };
+            bool hasMotion = data.GameRunning && data.NewData.SpeedKmh > 1 && data.GameOldData != null;
+            Feedback.FeedbackData feedback = new Feedback.FeedbackData() { DefaultMaxSpeed = 150 };
 
-            if (e) {
+            if (hasMotion) {
                 // Change in normalized suspension travel per second, scaled by 1000; equal packet
                 // times divide by zero.
-                @return.SuspensionVelocity[0] = (data.GameNewData.Raw.GetCommon().NormalizedSuspensionTravelFrontLeft - data.GameOldData.Raw.GetCommon().NormalizedSuspensionTravelFrontLeft) / (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds * 1000;
-                @return.SuspensionVelocity[1] = (data.GameNewData.Raw.GetCommon().NormalizedSuspensionTravelFrontRight - data.GameOldData.Raw.GetCommon().NormalizedSuspensionTravelFrontRight) / (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds * 1000;
-                @return.SuspensionVelocity[2] = (data.GameNewData.Raw.GetCommon().NormalizedSuspensionTravelRearLeft - data.GameOldData.Raw.GetCommon().NormalizedSuspensionTravelRearLeft) / (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds * 1000;
-                @return.SuspensionVelocity[3] = (data.GameNewData.Raw.GetCommon().NormalizedSuspensionTravelRearRight - data.GameOldData.Raw.GetCommon().NormalizedSuspensionTravelRearRight) / (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds * 1000;
+                feedback.SuspensionVelocity[0] = (data.GameNewData.Raw.GetCommon().NormalizedSuspensionTravelFrontLeft - data.GameOldData.Raw.GetCommon().NormalizedSuspensionTravelFrontLeft) / (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds * 1000;
+                feedback.SuspensionVelocity[1] = (data.GameNewData.Raw.GetCommon().NormalizedSuspensionTravelFrontRight - data.GameOldData.Raw.GetCommon().NormalizedSuspensionTravelFrontRight) / (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds * 1000;
+                feedback.SuspensionVelocity[2] = (data.GameNewData.Raw.GetCommon().NormalizedSuspensionTravelRearLeft - data.GameOldData.Raw.GetCommon().NormalizedSuspensionTravelRearLeft) / (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds * 1000;
+                feedback.SuspensionVelocity[3] = (data.GameNewData.Raw.GetCommon().NormalizedSuspensionTravelRearRight - data.GameOldData.Raw.GetCommon().NormalizedSuspensionTravelRearRight) / (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds * 1000;
 
-                @return.WheelSlip[0] = data.GameNewData.Raw.GetCommon().TireCombinedSlipFrontLeft;
-                @return.WheelSlip[1] = data.GameNewData.Raw.GetCommon().TireCombinedSlipFrontRight;
-                @return.WheelSlip[2] = data.GameNewData.Raw.GetCommon().TireCombinedSlipRearLeft;
-                @return.WheelSlip[3] = data.GameNewData.Raw.GetCommon().TireCombinedSlipRearRight;
+                feedback.WheelSlip[0] = data.GameNewData.Raw.GetCommon().TireCombinedSlipFrontLeft;
+                feedback.WheelSlip[1] = data.GameNewData.Raw.GetCommon().TireCombinedSlipFrontRight;
+                feedback.WheelSlip[2] = data.GameNewData.Raw.GetCommon().TireCombinedSlipRearLeft;
+                feedback.WheelSlip[3] = data.GameNewData.Raw.GetCommon().TireCombinedSlipRearRight;
 
 
                 // Rumble takes whichever is larger, rumble strip contact or puddle depth, so
                 // either one drives the effect.
-                @return.WheelRumble[0] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripFrontLeft, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthFrontLeft);
-                @return.WheelRumble[1] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripFrontRight, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthFrontRight);
-                @return.WheelRumble[2] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripRearLeft, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthRearLeft);
-                @return.WheelRumble[3] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripRearRight, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthRearRight);
+                feedback.WheelRumble[0] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripFrontLeft, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthFrontLeft);
+                feedback.WheelRumble[1] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripFrontRight, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthFrontRight);
+                feedback.WheelRumble[2] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripRearLeft, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthRearLeft);
+                feedback.WheelRumble[3] = Math.Max(data.GameNewData.Raw.GetCommon().WheelOnRumbleStripRearRight, data.GameNewData.Raw.GetCommon().WheelInPuddleDepthRearRight);
 
-                @return.WheelRPS[0] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedFrontLeft / (2 * Math.PI);
-                @return.WheelRPS[1] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedFrontRight / (2 * Math.PI);
-                @return.WheelRPS[2] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedRearLeft / (2 * Math.PI);
-                @return.WheelRPS[3] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedRearRight / (2 * Math.PI);
+                feedback.WheelRPS[0] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedFrontLeft / (2 * Math.PI);
+                feedback.WheelRPS[1] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedFrontRight / (2 * Math.PI);
+                feedback.WheelRPS[2] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedRearLeft / (2 * Math.PI);
+                feedback.WheelRPS[3] = data.GameNewData.Raw.GetCommon().WheelRotationSpeedRearRight / (2 * Math.PI);
 
             }
-            return @return;
+            return feedback;
         }
         public override double GD_OrientationPitch() {
             // Pitch and roll are negated to match the host's sign convention; yaw keeps the game's
@@ -120,14 +120,14 @@ namespace GSIReader.ForzaMotorsport7 {
             try
             {
                 UWPLoopUtil loopbackUtils = new UWPLoopUtil();
-                UWPLoopUtil.AppContainer fm7App = loopbackUtils.Apps.FirstOrDefault(i => i.displayName == loopbackName);
-                if (fm7App != null)
+                UWPLoopUtil.AppContainer forzaApp = loopbackUtils.Apps.FirstOrDefault(i => i.displayName == loopbackName);
+                if (forzaApp != null)
                 {
                     // Saving the loopback state needs admin rights, so without elevation the user
                     // is asked to restart instead.
-                    if (fm7App.LoopUtil == false)
+                    if (forzaApp.LoopUtil == false)
                     {
-                        fm7App.LoopUtil = true;
+                        forzaApp.LoopUtil = true;
                         if (!ElevatedRightsManager.IsElevated())
                             AskForRestart();
                         else
@@ -339,9 +339,9 @@ namespace GSIReader.ForzaMotorsport7 {
             // The array is pinned only while PtrToStructure copies from it, then released.
             GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
 
-            T str = (T)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(T));
+            T packet = (T)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(T));
             handle.Free();
-            return str;
+            return packet;
         }
     }
 }

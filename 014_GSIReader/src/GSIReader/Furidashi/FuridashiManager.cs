@@ -73,57 +73,57 @@ namespace GSIReader.Furidashi
 
         protected override Feedback.FeedbackCapabilities GD_GetFeedbackCapabilities()
         {
-            Feedback.FeedbackCapabilities @return = new Feedback.FeedbackCapabilities();
-            @return.Brake = false;
-            @return.Throttle = false;
-            @return.RPM = true;
-            @return.Speed = true;
-            @return.YawPitchRoll = true;
-            @return.WheelsSlip = true;
-            @return.SuspensionVelocity = true;
-            return @return;
+            Feedback.FeedbackCapabilities capabilities = new Feedback.FeedbackCapabilities();
+            capabilities.Brake = false;
+            capabilities.Throttle = false;
+            capabilities.RPM = true;
+            capabilities.Speed = true;
+            capabilities.YawPitchRoll = true;
+            capabilities.WheelsSlip = true;
+            capabilities.SuspensionVelocity = true;
+            return capabilities;
         }
 
         protected override Feedback.FeedbackData GD_FeedbackData()
         {
             // Feedback is only computed above 1 km/h with a previous sample, so the GameOldData
             // checks below always pass inside this block.
-            bool e = data.GameRunning && data.NewData.SpeedKmh > 1 && data.GameOldData != null;
-            Feedback.FeedbackData @return = new Feedback.FeedbackData() { DefaultMaxSpeed = 100 };
-            if (e)
+            bool hasMotion = data.GameRunning && data.NewData.SpeedKmh > 1 && data.GameOldData != null;
+            Feedback.FeedbackData feedback = new Feedback.FeedbackData() { DefaultMaxSpeed = 100 };
+            if (hasMotion)
             {
                 // Suspension velocity is absolute travel change over elapsed packet time, for
                 // example 0.002 over 0.01 s gives 0.2; equal packet times divide by zero.
                 if (data.GameOldData != null)
-                    @return.FrontLeftSuspensionVelocity =
+                    feedback.FrontLeftSuspensionVelocity =
                     Math.Abs(data.GameNewData.Raw.suspension_FL - data.GameOldData.Raw.suspension_FL) /
                     (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds;
                 else
-                    @return.FrontLeftSuspensionVelocity = 0.0;
+                    feedback.FrontLeftSuspensionVelocity = 0.0;
                 if (data.GameOldData != null)
-                    @return.FrontRightSuspensionVelocity =
+                    feedback.FrontRightSuspensionVelocity =
                     Math.Abs(data.GameNewData.Raw.suspension_FR - data.GameOldData.Raw.suspension_FR) /
                     (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds;
                 else
-                    @return.FrontRightSuspensionVelocity = 0.0;
+                    feedback.FrontRightSuspensionVelocity = 0.0;
                 if (data.GameOldData != null)
-                    @return.RearLeftSuspensionVelocity =
+                    feedback.RearLeftSuspensionVelocity =
                     Math.Abs(data.GameNewData.Raw.suspension_RL - data.GameOldData.Raw.suspension_RL) /
                     (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds;
                 else
-                    @return.RearLeftSuspensionVelocity = 0.0;
+                    feedback.RearLeftSuspensionVelocity = 0.0;
                 if (data.GameOldData != null)
-                    @return.RearRightSuspensionVelocity =
+                    feedback.RearRightSuspensionVelocity =
                     Math.Abs(data.GameNewData.Raw.suspension_RR - data.GameOldData.Raw.suspension_RR) /
                     (data.NewData.PacketTime - data.OldData.PacketTime).TotalSeconds;
                 else
-                    @return.RearRightSuspensionVelocity = 0.0;
+                    feedback.RearRightSuspensionVelocity = 0.0;
                 // Only one traction loss value exists, so all four wheels get the same slip.
-                @return.WheelSlip[0] = @return.WheelSlip[1] = data.GameNewData.Raw.traction_loss;
+                feedback.WheelSlip[0] = feedback.WheelSlip[1] = data.GameNewData.Raw.traction_loss;
 
-                @return.WheelSlip[2] = @return.WheelSlip[3] = data.GameNewData.Raw.traction_loss;
+                feedback.WheelSlip[2] = feedback.WheelSlip[3] = data.GameNewData.Raw.traction_loss;
             }
-            return @return;
+            return feedback;
         }
 
         protected override double GD_MaxRpm()

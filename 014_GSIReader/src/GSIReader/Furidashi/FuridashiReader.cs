@@ -23,9 +23,9 @@ namespace GSIReader.Furidashi
             }
             // Pinned only for the copy, then freed at once so the buffer can move again.
             GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
-            FuridashiPacket_GameData_B str = (FuridashiPacket_GameData_B)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(FuridashiPacket_GameData_B));
+            FuridashiPacket_GameData_B packet = (FuridashiPacket_GameData_B)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(FuridashiPacket_GameData_B));
             handle.Free();
-            return str;
+            return packet;
         }
 
         protected override void Dispose(bool disposing)

@@ -25,9 +25,9 @@ namespace GSIReader.MotoGP18
             // handle is freed right after the copy.
             GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
 
-            MotoGP18Packet str = (MotoGP18Packet)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(MotoGP18Packet));
+            MotoGP18Packet packet = (MotoGP18Packet)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(MotoGP18Packet));
             handle.Free();
-            return str;
+            return packet;
         }
 
         protected override void Dispose(bool disposing)

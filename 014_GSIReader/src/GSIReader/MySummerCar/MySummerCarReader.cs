@@ -19,10 +19,10 @@ namespace GSIReader.MySummerCar
             return deserialize(data) as DataPacket;
         }
 
-        private static object deserialize(byte[] param)
+        private static object deserialize(byte[] data)
         {
             object ret = null;
-            using (MemoryStream ms = new MemoryStream(param))
+            using (MemoryStream ms = new MemoryStream(data))
             {
                 var objFormatter = new BinaryFormatter();
                 objFormatter.Binder = new PreMergeToMergedDeserializationBinder();

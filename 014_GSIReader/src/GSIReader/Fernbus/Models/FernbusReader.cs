@@ -69,13 +69,13 @@ namespace GSIReader.Fernbus.Models
                     PollTimer.Interval = 15;
                     // Builds a fresh wrapper each poll so readers never see sections from
                     // different polls.
-                    var temp = new FernbusWrap();
-                    temp.Mission = FernbusHelper.GetMission();
-                    temp.Player = FernbusHelper.GetPlayer();
-                    temp.Vehicle = FernbusHelper.GetVehicle();
-                    temp.World = FernbusHelper.GetWorld();
-                    temp.FrameTime = DateTime.Now;
-                    LatestData = temp;
+                    var frame = new FernbusWrap();
+                    frame.Mission = FernbusHelper.GetMission();
+                    frame.Player = FernbusHelper.GetPlayer();
+                    frame.Vehicle = FernbusHelper.GetVehicle();
+                    frame.World = FernbusHelper.GetWorld();
+                    frame.FrameTime = DateTime.Now;
+                    LatestData = frame;
                 }
                 catch (Exception)
                 {
@@ -97,7 +97,7 @@ namespace GSIReader.Fernbus.Models
         /// </summary>
         public static double Distance(CurrentVehicle.Location a, CurrentVehicle.Location b)
         {
-            return (double)Math.Sqrt(Math.Pow(b.X - a.X, 2) + Math.Pow(b.Y - a.Y, 2) + Math.Pow(b.Z - a.Z, 2));
+            return Math.Sqrt(Math.Pow(b.X - a.X, 2) + Math.Pow(b.Y - a.Y, 2) + Math.Pow(b.Z - a.Z, 2));
         }
 
 

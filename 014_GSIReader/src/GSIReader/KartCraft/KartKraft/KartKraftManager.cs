@@ -21,30 +21,28 @@ namespace GSIReader.KartCraft.KartKraft
 
         protected override Feedback.FeedbackCapabilities GD_GetFeedbackCapabilities()
         {
-            Feedback.FeedbackCapabilities @return = new Feedback.FeedbackCapabilities();
-            @return.Brake = true;
-            @return.Gear = true;
-            @return.RPM = true;
-            @return.Speed = true;
-            @return.YawPitchRoll = true;
-            @return.Coordinates = true;
-            @return.WheelsRumble = true;
-            return @return;
+            Feedback.FeedbackCapabilities capabilities = new Feedback.FeedbackCapabilities();
+            capabilities.Brake = true;
+            capabilities.Gear = true;
+            capabilities.RPM = true;
+            capabilities.Speed = true;
+            capabilities.YawPitchRoll = true;
+            capabilities.Coordinates = true;
+            capabilities.WheelsRumble = true;
+            return capabilities;
         }
 
         protected override Feedback.FeedbackData GD_FeedbackData()
         {
             // Rumble is only set while moving above 1 km/h with a previous sample and wheel data, so
             // a stationary kart gets no surface effects.
-            bool e = data.GameRunning && data.NewData.SpeedKmh > 1 && data.GameOldData != null && NewData.Raw.Motion?.WheelsArray != null;
-            Feedback.FeedbackData @return = new Feedback.FeedbackData() { DefaultMaxSpeed = 30 };
-            if (e)
+            bool hasMotion = data.GameRunning && data.NewData.SpeedKmh > 1 && data.GameOldData != null && NewData.Raw.Motion?.WheelsArray != null;
+            Feedback.FeedbackData feedback = new Feedback.FeedbackData() { DefaultMaxSpeed = 30 };
+            if (hasMotion)
             {
                 // Up to four wheels are read; a shorter WheelsArray leaves the remaining wheels unset.
                 for (int a = 0; a < Math.Min(4, NewData.Raw.Motion.WheelsArray.Count); a++)
                 {
-                    Feedback.FeedbackData args = @return;
-                    int test = a;
                     // Kerb, grass, gravel and sand give full rumble on that wheel; every other
                     // surface gives none.
                     if (NewData.Raw.Motion.WheelsArray[a].Surface == global::KartKraft.Surface.Kerb ||
@@ -52,15 +50,15 @@ namespace GSIReader.KartCraft.KartKraft
                     NewData.Raw.Motion.WheelsArray[a].Surface == global::KartKraft.Surface.Gravel ||
                     NewData.Raw.Motion.WheelsArray[a].Surface == global::KartKraft.Surface.Sand)
                     {
-                        args.WheelRumble[test] = 1;
+                        feedback.WheelRumble[a] = 1;
                     }
                     else
                     {
-                        args.WheelRumble[test] = 0;
+                        feedback.WheelRumble[a] = 0;
                     }
                 }
             }
-            return @return;
+            return feedback;
         }
 
         public override void Exit()
@@ -172,12 +170,12 @@ namespace GSIReader.KartCraft.KartKraft
 
         public override KartKraftData GetDataSample()
         {
-            KartKraftData @return = new KartKraftData
+            KartKraftData sample = new KartKraftData
             {
                 Motion = new KKMotion(),
                 Dash = new KKDash(),
             };
-            return @return;
+            return sample;
         }
 
         public override bool IsGameInRace()
