@@ -61,12 +61,12 @@ namespace IRacingReader
         [NotAvailable]
         protected override double GD_TrackLength()
         {
-            string meters = data.GameNewData.Raw.SessionData.WeekendInfo.TrackLength;
+            string lengthText = data.GameNewData.Raw.SessionData.WeekendInfo.TrackLength;
             // Only values ending in " km" are converted to meters; any other format returns 0.
-            if (meters.EndsWith(" km") == true)
+            if (lengthText.EndsWith(" km") == true)
             {
                 double d = 0;
-                if (double.TryParse(meters.Replace(" km", ""), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d) == true)
+                if (double.TryParse(lengthText.Replace(" km", ""), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d) == true)
                     return d * 1000;
             }
 
@@ -271,21 +271,21 @@ namespace IRacingReader
         /// a key made of the path joined by dots. Leaves that are not strings, such as lists, are
         /// skipped.
         /// </summary>
-        private static Dictionary<string, object> ExtractVars(Dictionary<object, object> t2t, IEnumerable<string> Nameparts, Dictionary<string, object> res = null)
+        private static Dictionary<string, object> ExtractVars(Dictionary<object, object> source, IEnumerable<string> Nameparts, Dictionary<string, object> res = null)
         {
             // A single result dictionary is passed down through the recursion. Dictionary.Add
             // throws if two paths join to the same dotted key.
             res = res ?? new Dictionary<string, object>();
-            foreach (var sdip in t2t)
+            foreach (var entry in source)
             {
-                var dict = sdip.Value as Dictionary<object, object>;
+                var dict = entry.Value as Dictionary<object, object>;
                 if (dict != null)
                 {
-                    ExtractVars(dict, Nameparts.Concat(new string[] { sdip.Key.ToString() }), res);
+                    ExtractVars(dict, Nameparts.Concat(new string[] { entry.Key.ToString() }), res);
                     continue;
                 }
-                if (sdip.Value is string)
-                    res.Add(string.Join(".", Nameparts.Concat(new string[] { sdip.Key.ToString() })), sdip.Value);
+                if (entry.Value is string)
+                    res.Add(string.Join(".", Nameparts.Concat(new string[] { entry.Key.ToString() })), entry.Value);
             }
             return res;
         }
@@ -638,13 +638,13 @@ namespace IRacingReader
         {
             // CarLeftRight values 2, 4 and 5 mean at least one car on the left (car left, cars on
             // both sides, two cars left), as in the irsdk_LR constants above.
-            return ((double)GetTValue(NewData.Raw.Telemetry, "CarLeftRight")).In(2, 4, 5) ? 1 : 0;
+            return ((double)GetTValue(NewData.Raw.Telemetry, "CarLeftRight")).In(irsdk_LRCarLeft, irsdk_LRCarLeftRight, irsdk_LR2CarsLeft) ? 1 : 0;
         }
 
         public override int? GD_SpotterCarRight()
         {
             // Values 3, 4 and 6 mean at least one car on the right.
-            return ((double)GetTValue(NewData.Raw.Telemetry, "CarLeftRight")).In(3, 4, 6) ? 1 : 0;
+            return ((double)GetTValue(NewData.Raw.Telemetry, "CarLeftRight")).In(irsdk_LRCarRight, irsdk_LRCarLeftRight, irsdk_LR2CarsRight) ? 1 : 0;
         }
 
         protected override int GD_PitLimiterOn()
@@ -906,8 +906,8 @@ namespace IRacingReader
         {
             // The game counts as running only while samples keep arriving; a gap of more than 2
             // seconds since the last accepted sample counts as stopped.
-            bool i = lastData != null && lastDataDate.AddSeconds(2) > DateTime.Now;
-            if (i == false)
+            bool isRunning = lastData != null && lastDataDate.AddSeconds(2) > DateTime.Now;
+            if (isRunning == false)
             {
                 // When the game is seen as stopped, the last sample and the collected track points
                 // are dropped. The integrity-check time is reset so the key check runs on the
@@ -916,7 +916,7 @@ namespace IRacingReader
                 cc.Clear();
                 lastSampleIntegrityCheck = DateTime.MinValue;
             }
-            return i;
+            return isRunning;
         }
 
         protected override void PreParseData()
@@ -944,21 +944,21 @@ namespace IRacingReader
         {
             // Type names are written for every value so that DeSerialize can rebuild arrays and
             // enums from the "$type" wrappers.
-            string vars = JsonConvert.SerializeObject(new Dictionary<string, object>(value.Telemetry), Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.All, NullValueHandling = NullValueHandling.Ignore });
-            DataSampleStorage d = new DataSampleStorage() { SessionDataRaw = value.SessionData.Raw, SessionDataInfoUpdate = value.SessionData.InfoUpdate, Telemetry = vars };
-            return d;
+            string telemetryJson = JsonConvert.SerializeObject(new Dictionary<string, object>(value.Telemetry), Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.All, NullValueHandling = NullValueHandling.Ignore });
+            DataSampleStorage storage = new DataSampleStorage() { SessionDataRaw = value.SessionData.Raw, SessionDataInfoUpdate = value.SessionData.InfoUpdate, Telemetry = telemetryJson };
+            return storage;
         }
 
 
 
-        private void IRacing_NewData(DataSample obj)
+        private void IRacing_NewData(DataSample sample)
         {
             // Samples with both session time and session id at zero are ignored, so they neither
             // refresh the running timeout nor replace the last good sample.
-            if (obj.Telemetry.SessionTime == 0 && obj.Telemetry.SessionUniqueID == 0)
+            if (sample.Telemetry.SessionTime == 0 && sample.Telemetry.SessionUniqueID == 0)
                 return;
 
-            lastData = obj;
+            lastData = sample;
 
             lastDataDate = DateTime.Now;
         }
@@ -1052,14 +1052,14 @@ namespace IRacingReader
         {
             // Feedback values are filled only while the game is running, a previous sample exists
             // and the car moves faster than 1 km/h. Otherwise every value stays at its default.
-            bool gearCutting = data.GameRunning && data.NewData.SpeedKmh > 1 && data.GameOldData != null;
+            bool hasMotion = data.GameRunning && data.NewData.SpeedKmh > 1 && data.GameOldData != null;
 
             var feedbackData = new FeedbackData()
             {
                 DefaultMaxSpeed = 150,
             };
 
-            if (gearCutting)
+            if (hasMotion)
             {
                 var r = NewData.Raw.Telemetry;
                 float susAngLF = GetTValue(r, "LFshockVel", "LFSHshockVel");
@@ -1124,19 +1124,19 @@ namespace IRacingReader
         {
             foreach (string name in tnames)
             {
-                object i;
-                if (t.TryGetValue(name, out i) == true)
+                object value;
+                if (t.TryGetValue(name, out value) == true)
                 {
-                    if (i is float)
-                        return (float)i;
-                    if (i is double)
-                        return (float)(double)i;
-                    double[] j = i as double[];
-                    if (j != null && j.Length > 0)
-                        return (float)j[0];
-                    float[] k = i as float[];
-                    if (k != null && k.Length > 0)
-                        return (float)k[0];
+                    if (value is float)
+                        return (float)value;
+                    if (value is double)
+                        return (float)(double)value;
+                    double[] doubles = value as double[];
+                    if (doubles != null && doubles.Length > 0)
+                        return (float)doubles[0];
+                    float[] floats = value as float[];
+                    if (floats != null && floats.Length > 0)
+                        return floats[0];
 
                 }
             }
@@ -1149,23 +1149,23 @@ namespace IRacingReader
         /// </summary>
         private static float GetTValue(Telemetry t, string tname)
         {
-            object i;
-            if (t.TryGetValue(tname, out i) == true)
+            object value;
+            if (t.TryGetValue(tname, out value) == true)
             {
-                if (i is float)
-                    return (float)i;
-                if (i is double)
-                    return (float)(double)i;
-                double[] j = i as double[];
-                if (j != null && j.Length > 0)
-                    return (float)j[0];
-                float[] k = i as float[];
-                if (k != null && k.Length > 0)
-                    return (float)k[0];
-                if (i is long)
-                    return (long)i;
-                if (i is int)
-                    return (int)i;
+                if (value is float)
+                    return (float)value;
+                if (value is double)
+                    return (float)(double)value;
+                double[] doubles = value as double[];
+                if (doubles != null && doubles.Length > 0)
+                    return (float)doubles[0];
+                float[] floats = value as float[];
+                if (floats != null && floats.Length > 0)
+                    return floats[0];
+                if (value is long)
+                    return (long)value;
+                if (value is int)
+                    return (int)value;
             }
             return 0f;
         }
