@@ -132,10 +132,10 @@ namespace LFSReader
                     // taken again.
                     datareader.Dispose();
                 }
-                var forwardTargets2 = new List<IPEndPoint>();
+                var outSimForwardTargets = new List<IPEndPoint>();
                 if (OutSim != null)
                 {
-                    forwardTargets2 = OutSim.outSim.ForwardTargets;
+                    outSimForwardTargets = OutSim.outSim.ForwardTargets;
                     OutSim.Dispose();
 
                 }
