@@ -251,9 +251,9 @@ namespace RfactorReader
 
         protected override double[] GD_CarCoordinates()
         {
-            var i = NewData.Raw.CurrentPlayerTelemetry.mPos;
+            var pos = NewData.Raw.CurrentPlayerTelemetry.mPos;
             // Z is negated here and for opponents so both use the same axis sign.
-            return new[] { i.x, i.y, -i.z };
+            return new[] { pos.x, pos.y, -pos.z };
         }
 
         [NotAvailable]
@@ -525,15 +525,15 @@ namespace RfactorReader
         /// </summary>
         private string GetCarNumber(string carName)
         {
-            string str = "";
-            if (!CarNumbers.TryGetValue(carName, out str))
+            string carNumber = "";
+            if (!CarNumbers.TryGetValue(carName, out carNumber))
             {
                 var match = Regex.Match(carName, @"#([0-9]*)");
                 if (match.Success)
-                    str = match.Groups[1].Value;
-                CarNumbers[carName] = str;
+                    carNumber = match.Groups[1].Value;
+                CarNumbers[carName] = carNumber;
             }
-            return str;
+            return carNumber;
         }
 
         protected override int GD_PitLimiterOn()
