@@ -402,7 +402,7 @@ namespace SimBin
         /// </summary>
         protected override double GD_Rpms()
         {
-            return (double)(NewData.Raw.rpm * 9.5492965855);
+            return NewData.Raw.rpm * 9.5492965855;
         }
 
         [NotAvailable()]
@@ -470,22 +470,22 @@ namespace SimBin
         /// </summary>
         protected override double GD_TyreTemperatureFrontLeft()
         {
-            return (double)((NewData.Raw.tirefrontleft1 + NewData.Raw.tirefrontleft2 + NewData.Raw.tirefrontleft3) / 3.0);
+            return (NewData.Raw.tirefrontleft1 + NewData.Raw.tirefrontleft2 + NewData.Raw.tirefrontleft3) / 3.0;
         }
 
         protected override double GD_TyreTemperatureFrontRight()
         {
-            return (double)((NewData.Raw.tirefrontright1 + NewData.Raw.tirefrontright2 + NewData.Raw.tirefrontright3) / 3.0);
+            return (NewData.Raw.tirefrontright1 + NewData.Raw.tirefrontright2 + NewData.Raw.tirefrontright3) / 3.0;
         }
 
         protected override double GD_TyreTemperatureRearLeft()
         {
-            return (double)((NewData.Raw.tirerearleft1 + NewData.Raw.tirerearleft2 + NewData.Raw.tirerearleft3) / 3.0);
+            return (NewData.Raw.tirerearleft1 + NewData.Raw.tirerearleft2 + NewData.Raw.tirerearleft3) / 3.0;
         }
 
         protected override double GD_TyreTemperatureRearRight()
         {
-            return (double)((NewData.Raw.tirerearright1 + NewData.Raw.tirerearright2 + NewData.Raw.tirerearright3) / 3.0);
+            return (NewData.Raw.tirerearright1 + NewData.Raw.tirerearright2 + NewData.Raw.tirerearright3) / 3.0;
         }
 
         /// <summary>
