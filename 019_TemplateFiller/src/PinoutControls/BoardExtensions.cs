@@ -27,7 +27,7 @@ namespace TemplateFiller.PinoutControls
                         done = true;
                         // Groups are numbered in the order they are first met: the first group is
                         // 0, the next is 1.
-                        int tmp = groupId.GetOrAdd(item.Group, () => groupId.Count);
+                        int groupNumber = groupId.GetOrAdd(item.Group, () => groupId.Count);
                         // A type such as "pin;Button" labels the pin "Button". Otherwise the entry
                         // name is used.
                         if (item.Type.Contains(";"))
@@ -35,7 +35,7 @@ namespace TemplateFiller.PinoutControls
                         else
                             p.Value.Usage = item.Name;
                         item.Conflict = null;
-                        p.Value.GroupNumber = tmp;
+                        p.Value.GroupNumber = groupNumber;
                     }
                     else
                         item.Conflict = "Pin already in use for " + p.Value.Usage;
@@ -50,8 +50,8 @@ namespace TemplateFiller.PinoutControls
                             if (!done)
                             {
                                 done = true;
-                                int tmp = groupId.GetOrAdd(item.Group, () => groupId.Count);
-                                p.Value.GroupNumber = tmp;
+                                int groupNumber = groupId.GetOrAdd(item.Group, () => groupId.Count);
+                                p.Value.GroupNumber = groupNumber;
                                 done = true;
                                 p.Value.Usage = ip.Value;
                             }else
