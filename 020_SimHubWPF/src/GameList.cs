@@ -26,12 +26,12 @@ namespace SimHubWPF
 		public GameList()
 		{
 			this.InitializeComponent();
-			DataContextChanged += SettingsPanel_DataContextChanged;
+			DataContextChanged += GameList_DataContextChanged;
 		}
 
 		MainModel Model;
 
-		private void SettingsPanel_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+		private void GameList_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
 			Model = DataContext as MainModel;
 		}

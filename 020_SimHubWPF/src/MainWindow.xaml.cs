@@ -382,7 +382,7 @@ namespace SimHubWPF
                 var processes = Process.GetProcesses();
                 try
                 {
-                    var gameadet = Model.SupportedGames.ToList();
+                    var candidateGames = Model.SupportedGames.ToList();
 
                     // If any process of the current game is still running, null is returned so a
                     // running game is never switched away from even if another supported game is
@@ -391,7 +391,7 @@ namespace SimHubWPF
                     {
                         // The current game is also placed first in the list, ahead of its own
                         // entry in the supported games.
-                        gameadet.Insert(0, Model.CurrentGame);
+                        candidateGames.Insert(0, Model.CurrentGame);
                         foreach (var pname in Model.CurrentGame.ProcessNames)
                         {
                             if (processes.Any(i => i.ProcessName.Equals(pname, StringComparison.InvariantCultureIgnoreCase)))
@@ -401,7 +401,7 @@ namespace SimHubWPF
                         }
                     }
 
-                    foreach (SupportedGameManager manager in gameadet)
+                    foreach (SupportedGameManager manager in candidateGames)
                     {
                         foreach (var pname in manager.ProcessNames)
                         {
@@ -1044,10 +1044,10 @@ namespace SimHubWPF
                     var manager = PluginManager;
                     if (manager != null)
                     {
-                        var sa = manager.GetPropertyValue("DataCorePlugin.DataUpdateFps");
-                        if (sa != null)
+                        var fps = manager.GetPropertyValue("DataCorePlugin.DataUpdateFps");
+                        if (fps != null)
                         {
-                            Model.RefreshRate = $"{sa:0.0}";
+                            Model.RefreshRate = $"{fps:0.0}";
                         }
                     }
                 }
@@ -1065,10 +1065,9 @@ namespace SimHubWPF
             Configuration.SetSoundVolume = (value) => Model.SoundVolume = value;
 
             Task<List<Type>> pluginsTask = PluginFinder.GetUserPluginsAsync();
-            var oldpluginswork = await Task.Run(() =>
+            var oldplugins = await Task.Run(() =>
                 WoteverCommon.JsonExtensions.FromJsonFile<ObservableCollection<PluginActivation>>(
                     "PluginsData\\PluginsActivation.json"));
-            var oldplugins = oldpluginswork;
 
             Model.EnabledPlugins =
                 new ObservableCollection<PluginActivation>((await pluginsTask).Select(i => new PluginActivation()
@@ -1139,7 +1138,7 @@ namespace SimHubWPF
             Model.TemperatureUnit =
                 (LocalTemperatureUnit)SimHubWPF.Properties.Settings.Default.LocalTemperatureUnit;
             Model.UIScalePercent = SimHubWPF.Properties.Settings.Default.UIScale;
-            Model.StartMode = (StartMode)(int)SimHubWPF.Properties.Settings.Default.StartMode;
+            Model.StartMode = (StartMode)SimHubWPF.Properties.Settings.Default.StartMode;
             Model.StartupPlugin = SimHubWPF.Properties.Settings.Default.StartupPlugin;
             Model.FuelUnit = (LocalFuelUnit)SimHubWPF.Properties.Settings.Default.LocalFuelUnit;
             Model.LeaderBoardGapMode =

@@ -346,9 +346,9 @@ namespace SimHubWPF
                         // This runs when the picker confirms. The mode and requested replay are
                         // set only for a non-null filename. Replay controls on the main window are
                         // re-enabled either way, balancing the disable call above.
-                        m.OK += (object s, string e) =>
+                        m.OK += (object s, string replayPath) =>
                         {
-                            filename = e;
+                            filename = replayPath;
                             // Any playback controls window left from an earlier replay is closed
                             // before the new replay starts.
                             ReplayControls?.Close();
@@ -377,14 +377,13 @@ namespace SimHubWPF
                                         replayControls.DataContext = status;
                                     }
 
-                                    var w = replayControls;
-                                    w.DataContext = status;
+                                    replayControls.DataContext = status;
                                     // Owned by the main window, so it stays above that window and
                                     // closes with it.
-                                    w.Owner = System.Windows.Application.Current.MainWindow;
-                                    w.Show();
+                                    replayControls.Owner = System.Windows.Application.Current.MainWindow;
+                                    replayControls.Show();
 
-                                    ReplayControls = w;
+                                    ReplayControls = replayControls;
 
                                 }
                             }
@@ -482,11 +481,11 @@ namespace SimHubWPF
                     DataContext = this
                 };
                 m.OK +=
-                    (object s, bool e) =>
+                    (object s, bool confirmed) =>
                     {
                         // Record mode is entered only when the dialog confirms with true. Replay
                         // controls are re-enabled in both cases.
-                        if (e)
+                        if (confirmed)
                         {
                             ReplayMode = ReplayModes.Record;
                         }
@@ -740,14 +739,14 @@ namespace SimHubWPF
         /// as a case-insensitive substring under the invariant culture, then by fuzzy match. For
         /// example, "forza" matches "Forza Horizon".
         /// </summary>
-        private bool FilterGame(SupportedGameManager i)
+        private bool FilterGame(SupportedGameManager game)
         {
             if (string.IsNullOrWhiteSpace(GameFilter)) return true;
-            if (System.Globalization.CultureInfo.InvariantCulture.CompareInfo.IndexOf(i.Name, GameFilter.Trim(), System.Globalization.CompareOptions.IgnoreCase) >= 0)
+            if (System.Globalization.CultureInfo.InvariantCulture.CompareInfo.IndexOf(game.Name, GameFilter.Trim(), System.Globalization.CompareOptions.IgnoreCase) >= 0)
             {
                 return true;
             }
-            if (FuzzyMatcher.FuzzyMatch(i.Name, GameFilter.Trim(), out var score))
+            if (FuzzyMatcher.FuzzyMatch(game.Name, GameFilter.Trim(), out var score))
             {
                 return true;
             }

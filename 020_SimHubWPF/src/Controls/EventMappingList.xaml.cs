@@ -39,8 +39,8 @@ namespace SimHubWPF.Controls
 
         protected void HandleDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            var tag = ((ListBoxItem)sender).Content;
-            if(tag is Mapping mapping)
+            var content = ((ListBoxItem)sender).Content;
+            if(content is Mapping mapping)
             {
                 var dlg = new MappingPicker();
                 // Events and actions marked Hidden are excluded from the choices offered.

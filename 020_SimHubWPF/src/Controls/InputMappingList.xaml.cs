@@ -39,8 +39,8 @@ namespace SimHubWPF.Controls
 
         protected void HandleDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            var tag = ((ListBoxItem)sender).Content;
-            if (tag is InputMapping mapping)
+            var content = ((ListBoxItem)sender).Content;
+            if (content is InputMapping mapping)
             {
                 var dlg = new MappingPicker();
                 // Every generated input is offered here. Actions marked Hidden are left out of the

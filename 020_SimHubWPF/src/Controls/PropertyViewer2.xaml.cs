@@ -56,9 +56,9 @@ namespace SimHubWPF.Controls
         }
 
         public static readonly DependencyProperty UpdateProperty =
-            DependencyProperty.Register("Update", typeof(bool), typeof(PropertyViewer2), new UIPropertyMetadata(true, TextChanged));
+            DependencyProperty.Register("Update", typeof(bool), typeof(PropertyViewer2), new UIPropertyMetadata(true, OnUpdateChanged));
 
-        private static void TextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnUpdateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
         }
         /// <summary>

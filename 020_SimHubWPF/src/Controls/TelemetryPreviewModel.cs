@@ -149,11 +149,11 @@ namespace SimHubWPF.Controls
         /// </summary>
         protected void OnPropertyChanged(PropertyChangedEventArgs eventArgs)
         {
-            PropertyChangedEventHandler handler = (PropertyChangedEventHandler)(this.PropertyChanged);
+            PropertyChangedEventHandler handler = this.PropertyChanged;
 
             if (handler != null)
             {
-                handler((object)this, eventArgs);
+                handler(this, eventArgs);
             }
         }
     }
