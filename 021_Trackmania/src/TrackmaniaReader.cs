@@ -100,13 +100,12 @@ namespace Trackmania
                 using (BinaryReader reader = new BinaryReader(stream))
                 { 
                     // Reads exactly the marshalled size of the struct from the start of the view.
-                    int num = Marshal.SizeOf(typeof(T));
+                    int size = Marshal.SizeOf(typeof(T));
                     // The byte buffer is pinned so its address stays valid while it is marshalled
                     // into the struct.
-                    GCHandle handle = GCHandle.Alloc(reader.ReadBytes(num), GCHandleType.Pinned);
-                    T objA = (T)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(T));
+                    GCHandle handle = GCHandle.Alloc(reader.ReadBytes(size), GCHandleType.Pinned);
+                    retValue = (T)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(T));
                     handle.Free();
-                    retValue = objA;
                 }
 
             return retValue;
