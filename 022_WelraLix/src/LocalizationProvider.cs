@@ -80,9 +80,9 @@ namespace WelraLix
 			}
 		}
 
-		private CultureInfo GetCulture(string i)
+		private CultureInfo GetCulture(string fileName)
 		{
-			var codes = Path.GetFileNameWithoutExtension(i).Split('.');
+			var codes = Path.GetFileNameWithoutExtension(fileName).Split('.');
 			// A file without a culture suffix counts as English, so "Strings.resx" maps to "en"
 			// and "Strings.fr.resx" maps to "fr".
 			if (codes.Length == 1) return new CultureInfo("en");
