@@ -68,12 +68,12 @@ internal sealed class IRacingGame : IDisposable
             var headers = new MemoryStream();
             var b = new BinaryWriter(buffer);
             var h = new BinaryWriter(headers);
-            foreach (var var in vars)
+            foreach (var variable in vars)
             {
-                var values = var.Value as Array ?? new[] { var.Value };
+                var values = variable.Value as Array ?? new[] { variable.Value };
                 var first = values.GetValue(0);
                 h.Write(first is bool ? 1 : first is int ? 2 : first is float ? 4 : 5); h.Write((int)buffer.Length); h.Write(values.Length); h.Write(0);
-                h.Write(Encoding.ASCII.GetBytes(var.Key.PadRight(32, '\0'))); h.Write(new byte[96]);
+                h.Write(Encoding.ASCII.GetBytes(variable.Key.PadRight(32, '\0'))); h.Write(new byte[96]);
                 foreach (var value in values)
                     if (value is bool flag) b.Write(flag); else if (value is int i) b.Write(i); else if (value is float f) b.Write(f); else b.Write((double)value);
             }
