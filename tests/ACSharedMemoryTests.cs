@@ -196,6 +196,9 @@ public class ACSharedMemoryTests
             AcPages("test_car", "gp");
             Expect(plugins, "GameData.TrackConfig", "gp");
             Expect(plugins, "GameRawData.Track.TrackInfo.name", "Test Track GP");
+            // A track folder with no ui folder does not stop the track search.
+            Directory.CreateDirectory(Path.Combine(Temp, "test_car", "content", "tracks", "no_ui"));
+            Assert.Equal("Test Track GP", plugins.GameManager.GetTrack("test_track-gp").Name);
 
             // Back in the menu after the session, the car is dropped and the values still follow the pages.
             AcPages("test_car", "gp", status: AC_STATUS.AC_OFF, speed: 99.5f);

@@ -24,6 +24,8 @@ public class ArqSerialLibTests
         Assert.Equal(new byte[] { 1, 1, 255, 3, 0x10, 0x20, 0x30, CRC8.ComputeChecksum(255, 3, 0x10, 0x20, 0x30) }, frames[0]);
         Assert.Equal(new byte[] { 1, 1, 0, 1, 0x40, CRC8.ComputeChecksum(0, 1, 0x40) }, frames[1]);
         Assert.NotEqual(frames[0][7], CRC8.ComputeChecksum(255, 3, 0x10, 0x21, 0x30));
+        // A leading 0 with no escape byte before it is dropped.
+        Assert.Equal(new byte[] { 5 }, ArqSerial.DecodePacketData(new List<byte> { 0, 5 }));
     }
 
     [Fact]

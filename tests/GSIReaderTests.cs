@@ -156,6 +156,10 @@ public class GSIReaderTests
         {
             Assert.True(Near(plugins, "GameData.SpeedKmh", 180));
             Assert.True(Near(plugins, "GameData.OrientationYaw", -30));
+            // Turned 30 degrees about Z: pitch, as at the pole.
+            packet.R3 = 0; packet.R4 = (float)Math.Sin(half);
+            Loopback.Send(((IUDPGame)plugins.GameManager).UDPPort, Bytes(packet));
+            Assert.True(Near(plugins, "GameData.OrientationPitch", -30));
             Assert.True(Until(plugins, "GameData.BrakeTemperatureRearLeft", 300d));
             Assert.True(Until(plugins, "GameData.CompletedLaps", 4));
             Assert.True(Until(plugins, "GameData.TrackLength", 5245d));

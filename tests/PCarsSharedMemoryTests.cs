@@ -58,6 +58,10 @@ public class PCarsSharedMemoryTests
             Assert.Equal(80, (double)Get(plugins, "TyreTemperatureFrontLeftInner"), 2);
             Assert.Equal(26.1, (double)Get(plugins, "TyrePressureFrontLeft"), 1);
             Assert.Equal(TimeSpan.FromSeconds(95.5), ((List<Opponent>)Get(plugins, "Opponents"))[0].BestLapTime);
+            // No car viewed: the frame is still read.
+            s.mViewedParticipantIndex = -1; s.mSpeed = 20;
+            GameMaps.Write("$pcars$", s);
+            Assert.True(SpinWait.SpinUntil(() => Get(plugins, "SpeedKmh") is double v && Math.Abs(v - 72) < 0.01, 5000));
         }
         finally
         {
@@ -130,6 +134,10 @@ public class PCarsSharedMemoryTests
                 forwarded.Client.ReceiveTimeout = 5000;
                 var from = new IPEndPoint(IPAddress.Any, 0);
                 Assert.Contains(forwarded.Receive(ref from), packets);
+                // No car viewed: the frame is still read.
+                telemetry.sViewedParticipantIndex = -1; telemetry.sSpeed = 20;
+                Loopback.Send(port, Bytes(telemetry));
+                Assert.True(SpinWait.SpinUntil(() => Get(plugins, "SpeedKmh") is double v && Math.Abs(v - 72) < 0.01, 5000));
             }
             finally
             {

@@ -38,6 +38,8 @@ public class R3EReaderTests
         s.VehicleInfo.SlotId = 7; s.VehicleInfo.Name = Name("Coupe GT3");
         s.DriverData[0].Place = 1;
         s.DriverData[0].DriverInfo = new DriverInfo { SlotId = 7, ClassId = 1703, ModelId = 4596, Name = Name("Player") };
+        s.DriverData[0].SectorTimeBestSelf = new Sectors { Sector1 = 30, Sector2 = 60, Sector3 = 90 };
+        s.DriverData[0].SectorTimePreviousSelf = new Sectors { Sector1 = 31, Sector2 = 62, Sector3 = 94 };
         GameMaps.Write("$R3E", s);
         var plugins = GameSwitch.To("RRRE", Path.Combine(Folder, "Replays"));
         Process game = null;
@@ -55,6 +57,13 @@ public class R3EReaderTests
             Assert.Null(plugins.GetPropertyValue("DataCorePlugin.GameData.Sector2Time"));
             var player = Assert.Single((List<Opponent>)plugins.GetPropertyValue("DataCorePlugin.GameData.Opponents"));
             Assert.Equal(("Player", "Coupe GT3", "GT3", true), (player.Name, player.CarName, player.CarClass, player.IsPlayer));
+            // Sector times are cumulative: the third sector is the lap less the second split.
+            Assert.Equal(new double?[] { 30, 32 }, new[] { player.BestLapSector3, player.LastLapSector3 });
+            Func<object> inRace = () => plugins.GameManager.GameData.GetType().GetProperty("IsGameInRace").GetValue(plugins.GameManager.GameData);
+            Assert.Equal(true, inRace());
+            s.GameInMenus = 1;
+            GameMaps.Write("$R3E", s);
+            Assert.True(SpinWait.SpinUntil(() => Equals(inRace(), false), 5000));
         }
         finally
         {

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using WelraLix;
 using Xunit;
 
@@ -16,6 +18,10 @@ public class WelraLixTests
         Assert.Equal("default", SLoc.GetValue("Missing", "default"));
         Assert.Equal("Missing", SLoc.GetValue("Missing"));
         Assert.Equal("Game connected", SLoc.GetValue("GameConnected"));
+        // {DLoc Missing, 1.5}: XAML converts the default to the constructor's parameter type.
+        var constructor = typeof(DLoc).GetConstructors().Single(c => c.GetParameters().Length == 2);
+        var defaultValue = TypeDescriptor.GetConverter(constructor.GetParameters()[1].ParameterType).ConvertFromInvariantString("1.5");
+        Assert.Equal(1.5, ((DLoc)constructor.Invoke(new[] { "Missing", defaultValue })).ProvideValue(null));
 
         LocalizationProvider.Instance.SetLanguage("fr");
         Assert.Equal("Bonjour !", SLoc.GetValue("Hello", "default"));

@@ -146,7 +146,7 @@ namespace ACSharedMemory
                     // A track with subfolders under ui yields one description per layout.
                     // Otherwise the track yields a single description with no config. Folders that
                     // fail to load are skipped.
-                    if (Directory.GetDirectories(Path.Combine(path, "ui")).Length > 0)
+                    if (Directory.Exists(Path.Combine(path, "ui")) && Directory.GetDirectories(Path.Combine(path, "ui")).Length > 0)
                     {
                         foreach (var config in Directory.GetDirectories(Path.Combine(path, "ui")))
                         {

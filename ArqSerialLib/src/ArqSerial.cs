@@ -176,11 +176,9 @@ namespace ArqSerialLib
 			{
 				if(data[i] == 1 || data[i] == 0)
 				{
-					// With i == 0 here, data[i-1] would be out of range, so a leading 0 or 1 that
-					// is not also last throws.
 					if(i<data.Count-1)
 					{
-						if(data[i-1] == 1)
+						if(i > 0 && data[i-1] == 1)
 						{
 							decoded.Add(data[i]);
 							i--;//On saute le byte d'escape
@@ -531,7 +529,8 @@ namespace ArqSerialLib
 
 		private void ReemitAll()
         {
-            // Serializes resends from the reader thread (NACK) and the writer (timeout).
+            // Serializes resends from the reader thread (NACK) and the writer (timeout) with the
+            // writer's sends.
             lock (this.lockObj)
             {
                 var data = this.SentDatagrams.ToList();
@@ -554,11 +553,16 @@ namespace ArqSerialLib
         private void SendDatagram(DataGram datagram, bool isRetry)
         {
 			var data = datagram.GetData().ToArray();
-			if (!isRetry)
+			// Under the same lock as ReemitAll, so a resend on the reader thread cannot interleave
+			// its bytes with a new datagram.
+			lock (this.lockObj)
 			{
-				this.SentDatagrams.Enqueue(datagram);
+				if (!isRetry)
+				{
+					this.SentDatagrams.Enqueue(datagram);
+				}
+				this.SerialWrite(data);
 			}
-			this.SerialWrite(data);
 		}
 
         private void SerialWrite(string data)

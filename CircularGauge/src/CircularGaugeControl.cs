@@ -624,9 +624,10 @@ namespace CircularGauge
         }
 
         /// <summary>
-        /// Keeps one arc Path in radialHost and reuses it. The first call adds it; later calls
-        /// build a detached path and copy its geometry and brushes, so ticks don't keep adding
-        /// children.
+        /// Keeps one arc Path in radialHost and reuses it. The first call adds it, and so does a
+        /// call that finds the arc without a parent, made before the template was applied; later
+        /// calls build a detached path and copy its geometry and brushes, so ticks don't keep
+        /// adding children.
         /// </summary>
         private void UpdateRadial(double newcurrentvalueAngle)
         {
@@ -644,7 +645,7 @@ namespace CircularGauge
             {
                 if (this.ScaleSweepAngle != 0)
                 {
-                    if (radialArc == null)
+                    if (radialArc == null || radialArc.Parent == null)
                     {
                         radialArc = DrawArc(radialHost, ScaleStartAngle + RadialGaugeStartOffset,
                             newcurrentvalueAngle, RadialGaugeRadius, RadialGaugeThickness,

@@ -110,8 +110,8 @@ namespace GameReaderCommon
             return new EulerAngle()
             {
                 Yaw = RadianToDegree(ret.Yaw),
-                Pitch = RadianToDegree(ret.Roll),
-                Roll = RadianToDegree(ret.Pitch)
+                Pitch = RadianToDegree(ret.Pitch),
+                Roll = RadianToDegree(ret.Roll)
             };
         }
 

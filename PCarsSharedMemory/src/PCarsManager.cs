@@ -531,9 +531,9 @@ namespace PCarsSharedMemory
 
         protected override bool IsGamePaused()
         {
-            // Pause also covers a negative viewed participant index, because GetParticipantIndex
-            // indexes mParticipantData with that value and would fail on it. Clearing the cached
-            // UDP packets here stops stale telemetry being merged into later samples.
+            // Pause also covers a negative viewed participant index, which means no car is viewed.
+            // Clearing the cached UDP packets here stops stale telemetry being merged into later
+            // samples.
             bool isPaused = (NewData.Raw.mGameState & (int)eGameState.GAME_INGAME_PAUSED) == (int)eGameState.GAME_INGAME_PAUSED || NewData.Raw.mViewedParticipantIndex < 0;
             if (isPaused)
             {
@@ -578,11 +578,11 @@ namespace PCarsSharedMemory
         private int GetParticipantIndex()
         {
             // Trusts mViewedParticipantIndex only while the viewed participant's name matches the
-            // previous sample's; on the first sample (no OldData) it is trusted as is. The
-            // remembered name lets the player be found again if the index moves, and -1 means no
-            // participant could be matched.
-            if (this.data.OldData == null || NewData.Raw.mParticipantData.Length > NewData.Raw.mViewedParticipantIndex &&
-                NewData.Raw.mParticipantData[NewData.Raw.mViewedParticipantIndex].mName == OldData.Raw.mParticipantData[OldData.Raw.mViewedParticipantIndex].mName)
+            // previous sample's; on the first sample (no OldData) it is trusted as is. A negative
+            // index (no car viewed) is never trusted. The remembered name lets the player be found
+            // again if the index moves, and -1 means no participant could be matched.
+            if (NewData.Raw.mViewedParticipantIndex >= 0 && (this.data.OldData == null || NewData.Raw.mParticipantData.Length > NewData.Raw.mViewedParticipantIndex &&
+                OldData.Raw.mViewedParticipantIndex >= 0 && NewData.Raw.mParticipantData[NewData.Raw.mViewedParticipantIndex].mName == OldData.Raw.mParticipantData[OldData.Raw.mViewedParticipantIndex].mName))
             {
                 oldplayerName = NewData.Raw.mParticipantData[NewData.Raw.mViewedParticipantIndex].mName;
                 return NewData.Raw.mViewedParticipantIndex;

@@ -162,8 +162,8 @@ namespace R3EReader
 
         public override bool IsGameInRace()
         {
-            // Any non-negative GameInMenus value counts as in race.
-            return NewData.Raw.GameInMenus >= 0;
+            // Only a GameInMenus of 0 counts as in race; the game sets it positive in the menus.
+            return NewData.Raw.GameInMenus == 0;
         }
 
         [NotAvailable]
@@ -334,11 +334,11 @@ namespace R3EReader
                                 Speed = i.CarSpeed,
                                 BestLapSector1 = Math.Max(0, i.SectorTimeBestSelf.Sector1),
                                 BestLapSector2 = Math.Max(0, i.SectorTimeBestSelf.Sector2) - Math.Max(0, i.SectorTimeBestSelf.Sector1),
-                                BestLapSector3 = Math.Max(0, i.SectorTimeBestSelf.Sector3) - Math.Max(0, i.SectorTimeBestSelf.Sector2) - Math.Max(0, i.SectorTimeBestSelf.Sector1),
+                                BestLapSector3 = Math.Max(0, i.SectorTimeBestSelf.Sector3) - Math.Max(0, i.SectorTimeBestSelf.Sector2),
 
                                 LastLapSector1 = Math.Max(0, i.SectorTimePreviousSelf.Sector1),
                                 LastLapSector2 = Math.Max(0, i.SectorTimePreviousSelf.Sector2) - Math.Max(0, i.SectorTimePreviousSelf.Sector1),
-                                LastLapSector3 = Math.Max(0, i.SectorTimePreviousSelf.Sector3) - Math.Max(0, i.SectorTimePreviousSelf.Sector2) - Math.Max(0, i.SectorTimePreviousSelf.Sector1),
+                                LastLapSector3 = Math.Max(0, i.SectorTimePreviousSelf.Sector3) - Math.Max(0, i.SectorTimePreviousSelf.Sector2),
                             };
                         })
                     .ToList();

@@ -173,7 +173,7 @@ namespace WelraLix
         /// </summary>
         /// <param name="resourceKey">The resource key.</param>
         /// <param name="defaultValue">The value to use if there is no matching key in the language file or the value is not a double.</param>
-        public DLoc(string resourceKey, int defaultValue)
+        public DLoc(string resourceKey, double defaultValue)
         {
             ResourceKey = resourceKey;
             DefaultValue = defaultValue;

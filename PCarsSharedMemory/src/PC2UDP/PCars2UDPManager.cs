@@ -694,6 +694,8 @@ namespace PCarsSharedMemory.PC2UDP
             {
                 if (NewData.Raw.sParticipantsData.sIndex.Length >
                     NewData.Raw.sTelemetryData.sViewedParticipantIndex &&
+                    NewData.Raw.sTelemetryData.sViewedParticipantIndex >= 0 &&
+                    OldData.Raw.sTelemetryData.sViewedParticipantIndex >= 0 &&
                     NewData.Raw.sParticipantsData.sName[NewData.Raw.sTelemetryData.sViewedParticipantIndex]
                         .GetName() ==
                     OldData.Raw.sParticipantsData.sName[OldData.Raw.sTelemetryData.sViewedParticipantIndex]

@@ -103,7 +103,7 @@ namespace TelemetryExporter
                     Cluth = get_analog(playerControls, GameAnalogControlType.CLUTCH),
                     Brake = get_analog(playerControls, GameAnalogControlType.BRAKE),
                     Throttle = get_analog(playerControls, GameAnalogControlType.THROTTLE),
-                    FuelCapacityLiters = (float)MGIProviderManager.GetGlobal().GetDefaultChassis().fuel_capacity
+                    FuelCapacityLiters = (float)MGIProviderManager.GetGlobal().GetDefaultChassis().fuel_capacity * 3.79f
                 };
                 // Set after the initializer because Convert returns a separate object built from
                 // the native status.
@@ -121,15 +121,15 @@ namespace TelemetryExporter
         }
 
         /// <summary>
-        /// Fuel values are divided by 3.79, so 37.9 in the game's units becomes 10 in the Liters
-        /// fields. Wear is sent as it is, 0 to 1; the reader scales it to a percentage.
+        /// Fuel values come in US gallons and are multiplied by 3.79, as is the capacity, so 10 in
+        /// the game's units becomes 37.9 in the Liters fields. Wear is sent as it is, 0 to 1; the reader scales it to a percentage.
         /// </summary>
         private CarComponentStatus Convert(LCarComponentStatus lCarComponentStatus)
         {
             var carComponentStatus = new CarComponentStatus();
             carComponentStatus.DamageAmount = new[] {lCarComponentStatus.damage_amount.x, lCarComponentStatus.damage_amount.y, lCarComponentStatus.damage_amount.z};
-            carComponentStatus.EstimatedFuelPerLapLiters = lCarComponentStatus.est_fuel_per_lap / 3.79f;
-            carComponentStatus.FuelLiters = lCarComponentStatus.fuel / 3.79f;
+            carComponentStatus.EstimatedFuelPerLapLiters = lCarComponentStatus.est_fuel_per_lap * 3.79f;
+            carComponentStatus.FuelLiters = lCarComponentStatus.fuel * 3.79f;
             carComponentStatus.OilTemp = lCarComponentStatus.oil_temp;
             carComponentStatus.TireStatus = new GSIReader.NascarHeat4.TireStatus[4];
             // Exactly four tires are copied; tire_status must hold at least four entries.

@@ -1,8 +1,7 @@
 using System;
+using System.Formats.Nrbf;
 using System.Reflection;
 using System.IO;
-using System.Runtime.Serialization;
-using System.Runtime.Serialization.Formatters.Binary;
 
 using GSIReader.UDP;
 
@@ -24,19 +23,19 @@ namespace GSIReader.MySummerCar
             object ret = null;
             using (MemoryStream ms = new MemoryStream(data))
             {
-                var objFormatter = new BinaryFormatter();
-                objFormatter.Binder = new PreMergeToMergedDeserializationBinder();
-                ret = objFormatter.Deserialize(ms) as DataPacket;
+                // The mod sends a DataPacket written by the binary formatter. NrbfDecoder reads its
+                // class record without creating any type named in the datagram, whatever its
+                // assembly, and the members fill a DataPacket by name.
+                var record = NrbfDecoder.DecodeClassRecord(ms);
+                var packet = new DataPacket();
+                foreach (var field in typeof(DataPacket).GetFields())
+                {
+                    if (record.HasMember(field.Name))
+                        field.SetValue(packet, record.GetRawValue(field.Name));
+                }
+                ret = packet;
             }
             return ret;
-        }
-
-        private sealed class PreMergeToMergedDeserializationBinder : SerializationBinder
-        {
-            public override Type BindToType(String assemblyName, String typeName)
-            {
-                return typeof(DataPacket);
-            }
         }
     }
 
