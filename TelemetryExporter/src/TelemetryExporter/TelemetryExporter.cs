@@ -122,7 +122,8 @@ namespace TelemetryExporter
 
         /// <summary>
         /// Fuel values come in US gallons and are multiplied by 3.79, as is the capacity, so 10 in
-        /// the game's units becomes 37.9 in the Liters fields. Wear is sent as it is, 0 to 1; the reader scales it to a percentage.
+        /// the game's units becomes 37.9 in the Liters fields. Wear is sent as it is, 0 to 1; the
+        /// reader scales it to a percentage.
         /// </summary>
         private CarComponentStatus Convert(LCarComponentStatus lCarComponentStatus)
         {
